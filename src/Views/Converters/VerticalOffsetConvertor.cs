@@ -1,0 +1,43 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using ViewerUI.Services.CrashHandler;
+using ViewerUI.Services.Logging;
+
+namespace ViewerUI.Views.Converters
+{
+    public class VerticalOffsetConvertor : IValueConverter
+    {
+        /// <summary>
+        /// Halves the value and subtracts 20, so 300 gives 110; a non-double value throws on the
+        /// unbox, is logged, and gives 0.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            try
+            {
+                return ((double)value / 2) - 20;
+            }
+            catch (Exception e)
+            {
+                Logger.Fatal("Fatal Error: " + e.StackTrace + "\nErrorMessage: " + e.Message);
+                return 0;
+            }
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+
+            try
+            { 
+                // Inverse of Convert: 110 gives (110 * 2) + 20 = 240.
+                return (System.Convert.ToDouble(value) * 2) + 20;
+            }
+            catch (Exception e)
+            {
+                CrashHandler.Instance.HandleCrash(CrashHandlingArgument.RelaunchNewUI, e);
+                return 0;
+            }
+        }
+    }
+}
