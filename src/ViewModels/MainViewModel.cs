@@ -58,8 +58,8 @@ namespace ViewerUI.ViewModels
 
         public NavigationStore NavigationStore { get; private set; }
         public SessionDetails SessionDetails { get; private set; }
-        public AgentDetails.AgentDetails AgentDetails { get; private set; }
-        public LicenseDetails.LicenseManager LicenseManager { get; private set; }
+        public Models.AgentDetails.AgentDetails AgentDetails { get; private set; }
+        public Models.LicenseDetails.LicenseManager LicenseManager { get; private set; }
         public HttpClientService HttpClientService { get; private set; }
         public ProxyServerDetails ProxyServerDetails { get; private set; }
         public Helpers.RenderingEngineProcessHelper RenderingEngineProcessHelper { get; private set; }
@@ -158,7 +158,7 @@ namespace ViewerUI.ViewModels
                     return;
                 }
 
-                AgentDetails = new AgentDetails.AgentDetails(RenderingEngineMsgsProcessor, SessionDetails.IsSessionURS);
+                AgentDetails = new Models.AgentDetails.AgentDetails(RenderingEngineMsgsProcessor, SessionDetails.IsSessionURS);
                 // SessionRecordingDetails is built from the session properties fetched at this
                 // point. GetSessionPropsFromServer returns an empty string when the request
                 // throws, so that empty string is what gets passed in on failure.
@@ -205,7 +205,7 @@ namespace ViewerUI.ViewModels
 
                 ViewerPermissions = new ViewerPermissions(this.RenderingEngineMsgsProcessor);
                 RenderingEngineListener = new RenderingEngineListener(this.SessionDetails.SessionID, HandleParsedMessageFromRenderingEngine);
-                LicenseManager = new LicenseDetails.LicenseManager(this.SessionDetails, this.RenderingEngineMsgsProcessor);
+                LicenseManager = new Models.LicenseDetails.LicenseManager(this.SessionDetails, this.RenderingEngineMsgsProcessor);
                 LicenseManager.UpdateIsViewOnlyAccess += LicenseManager_UpdateIsViewOnlyAccess;
 
                 HasRenderingEngineCrashedBefore = false;
@@ -645,7 +645,7 @@ namespace ViewerUI.ViewModels
         /// NotificationSeverity and the message are passed straight through. Only the hyperlink ID
         /// is turned into a link text and command.
         /// </summary>
-        public async Task NotifyUser(Commands.NotificationSeverity NotificationSeverity, string NotificationMessage, Commands.HyperlinkID HyperlinkID)
+        public async Task NotifyUser(Commands.NotificationSeverity NotificationSeverity, string NotificationMessage, Commands.HyperlinkID HyperlinkID = Commands.HyperlinkID.DefaultHyperlinkCommand)
         {
             try
             {
@@ -1238,7 +1238,7 @@ namespace ViewerUI.ViewModels
                     }
                     else
                     {
-                        EnterAdminCredentials = new EnterAdminCredentials(LicenseManager.CanIShowThisFeature(LicenseDetails.FeaturesList.CredentialManager), MenuItemsCommandsHelper.ChooseFromCredentialManager, MenuItemsCommandsHelper.ApplyCredentials, MenuItemsCommandsHelper.PromptAtCustomerEnd)
+                        EnterAdminCredentials = new EnterAdminCredentials(LicenseManager.CanIShowThisFeature(Models.LicenseDetails.FeaturesList.CredentialManager), MenuItemsCommandsHelper.ChooseFromCredentialManager, MenuItemsCommandsHelper.ApplyCredentials, MenuItemsCommandsHelper.PromptAtCustomerEnd)
                         {
                             Owner = Application.Current.MainWindow
                         };
@@ -1752,14 +1752,14 @@ namespace ViewerUI.ViewModels
         {
             try
             {
-                if (SessionRecordingDetails.RecordStatus == RecordStatus.Recording && SessionRecordingDetails.RecordingType == RecordingType.Automatic)
+                if (SessionRecordingDetails.RecordStatus == RecordStatus.Enabled && SessionRecordingDetails.RecordingType == RecordingType.Automatic)
                 {
                     // NotifyUser is not awaited. The notification and the timer start go ahead
                     // without waiting for each other.
                     NotifyUser(Commands.NotificationSeverity.Info, Application.Current.Resources["Notify.SessionRecording.Started"].ToString(), Commands.HyperlinkID.DefaultHyperlinkCommand);
                     ResumeSessionRecordingTimer();
                 }
-                else if(SessionRecordingDetails.RecordStatus != RecordStatus.Recording || SessionRecordingDetails.RecordingType == RecordingType.Disabled)
+                else if(SessionRecordingDetails.RecordStatus != RecordStatus.Enabled || SessionRecordingDetails.RecordingType == RecordingType.Disabled)
                 {
                     // Null marks the timer as never started. The next ResumeSessionRecordingTimer
                     // then starts the DispatcherTimer rather than only clearing the paused flag.
@@ -1769,7 +1769,7 @@ namespace ViewerUI.ViewModels
                 {
                     ResumeSessionRecordingTimer();
                 }
-                else if (SessionRecordingDetails.OnDemandSessionRecordingStatus == OnDemandSessionRecordingStatus.Stopped && (SessionRecordingDetails.IsRecordingPaused != null))
+                else if (SessionRecordingDetails.OnDemandSessionRecordingStatus == OnDemandSessionRecordingStatus.NotStartedOrPaused && (SessionRecordingDetails.IsRecordingPaused != null))
                 {
                     PauseSessionRecordingTimer();
                 }

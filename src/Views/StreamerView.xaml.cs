@@ -12,7 +12,6 @@ using System.Windows.Threading;
 using ViewerControlLibrary;
 using ViewerUI.Services.CrashHandler;
 using ViewerUI.Services.Logging;
-using ViewerUI.Utilities;
 using ViewerUI.ViewModels;
 using MenuItem = System.Windows.Controls.MenuItem;
 using UserControl = System.Windows.Controls.UserControl;

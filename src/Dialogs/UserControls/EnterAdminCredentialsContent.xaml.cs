@@ -10,12 +10,10 @@ using System.Windows.Media;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using ViewerControlLibrary;
-using ViewerCore.ViewModels.OrgModel;
 using ViewerUI.Services;
 using ViewerUI.Services.CrashHandler;
 using ViewerUI.Services.Logging;
 using ViewerUI.Services.RegistryHandler;
-using ViewerUI.Services.Settings;
 using ViewerUI.ViewModels;
 using ViewerUI.ViewModels.Commands;
 

@@ -1,7 +1,6 @@
 using System;
 using ViewerUI.Services.Communication;
 using ViewerUI.Services.Communication.Formatter;
-using ViewerUI.Services.Communication.Listener;
 using ViewerUI.Services.Communication.Processor;
 using ViewerUI.Services.Logging;
 

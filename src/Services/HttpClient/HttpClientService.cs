@@ -1,4 +1,14 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using System.Windows;
+using Newtonsoft.Json;
+using ViewerUI.Models;
+using ViewerUI.Services.Logging;
 
 namespace ViewerUI.Services.HttpClient
 {
@@ -59,4 +69,160 @@ namespace ViewerUI.Services.HttpClient
     }
 
     #endregion Interface, Enums
+
+    /// <summary>
+    /// The viewer's client of the support web server. Every request goes to the session's web
+    /// server through the proxy the rendering engine gave, and a failed request comes back as the
+    /// text of the APIRequestFailed resource instead of an exception.
+    /// </summary>
+    public class HttpClientService
+    {
+        /// <summary>
+        /// One path a web server API; {0} is the session key.
+        /// </summary>
+        private static readonly Dictionary<APIType, string> APIPaths = new Dictionary<APIType, string>()
+        {
+            { APIType.SessionConfig, "/api/v1/sessions/{0}/config" },
+            { APIType.SendFeedback, "/api/v1/sessions/{0}/feedback" },
+            { APIType.SendLogs, "/api/v1/sessions/{0}/logs" },
+            { APIType.SendSessionNotes, "/api/v1/sessions/{0}/notes" },
+            { APIType.AgentLocation, "/api/v1/sessions/{0}/agent_location" },
+            { APIType.TechnicianDetails, "/api/v1/sessions/{0}/technician" },
+            { APIType.InviteTechnician, "/api/v1/sessions/{0}/invite_technician" },
+            { APIType.UploadScreenshot, "/api/v1/sessions/{0}/screenshots" },
+            { APIType.FeatureRestriction, "/api/v1/sessions/{0}/feature_restrictions" },
+            { APIType.InviteCustomer, "/api/v1/sessions/{0}/invite_customer" },
+            { APIType.SetupURS, "/api/v1/sessions/{0}/unattended_access" },
+            { APIType.EncryptCredentials, "/api/v1/sessions/{0}/encrypt_credentials" },
+            { APIType.SaveCredentialsToCredentialManager, "/api/v1/sessions/{0}/credentials" },
+            { APIType.GetCredentialsFromCredentialManager, "/api/v1/sessions/{0}/credentials" },
+            { APIType.SessionProperties, "/api/v1/sessions/{0}/properties" }
+        };
+
+        private readonly SessionDetails SessionDetails;
+        private readonly ProxyServerDetails ProxyServerDetails;
+        private System.Net.Http.HttpClient HttpClient;
+
+        public HttpClientService(SessionDetails SessionDetails, ProxyServerDetails ProxyServerDetails)
+        {
+            this.SessionDetails = SessionDetails;
+            this.ProxyServerDetails = ProxyServerDetails;
+            HttpClient = CreateHttpClient();
+            this.ProxyServerDetails.ReconnectHttpClient += ProxyServerDetails_ReconnectHttpClient;
+            this.ProxyServerDetails.UnsubscribeAllEvents += ProxyServerDetails_UnsubscribeAllEvents;
+        }
+
+        public async Task<string> MakeHttpRequestForNonFileContentType(APIType APIType, Dictionary<string, string> QueryDictionary, Dictionary<string, string> ContentDictionary, ContentType ContentType, HttpMethodType HttpMethodType)
+        {
+            try
+            {
+                using (var Request = new HttpRequestMessage(GetHttpMethod(HttpMethodType), FormRequestURL(APIType, QueryDictionary)))
+                {
+                    if (ContentDictionary != null)
+                    {
+                        Request.Content = FormContent(ContentDictionary, ContentType);
+                    }
+                    if (!string.IsNullOrEmpty(SessionDetails.SessionToken))
+                    {
+                        Request.Headers.TryAddWithoutValidation("Authorization", "Bearer " + SessionDetails.SessionToken);
+                    }
+
+                    using (HttpResponseMessage Response = await HttpClient.SendAsync(Request))
+                    {
+                        string ResponseContent = await Response.Content.ReadAsStringAsync();
+                        if (Response.IsSuccessStatusCode)
+                        {
+                            return ResponseContent;
+                        }
+                        Logger.Error($"{APIType} request failed with status {(int)Response.StatusCode}");
+                    }
+                }
+            }
+            catch (Exception Ex)
+            {
+                Logger.Error($"{APIType} request failed: {Ex.Message}");
+            }
+            return GetRequestFailedText();
+        }
+
+        private static string GetRequestFailedText()
+        {
+            return Application.Current.Resources["APIRequestFailed"].ToString();
+        }
+
+        /// <summary>
+        /// A web server given without a scheme is reached over https.
+        /// </summary>
+        private string FormRequestURL(APIType APIType, Dictionary<string, string> QueryDictionary)
+        {
+            string WebServer = SessionDetails.WebServer.Contains("://") ? SessionDetails.WebServer : "https://" + SessionDetails.WebServer;
+            var URL = new StringBuilder(WebServer.TrimEnd('/'));
+            URL.AppendFormat(APIPaths[APIType], Uri.EscapeDataString(SessionDetails.SessionID ?? string.Empty));
+            if (QueryDictionary != null && QueryDictionary.Count > 0)
+            {
+                URL.Append('?').Append(string.Join("&", QueryDictionary.Select(Pair => Uri.EscapeDataString(Pair.Key) + "=" + Uri.EscapeDataString(Pair.Value ?? string.Empty))));
+            }
+            return URL.ToString();
+        }
+
+        private static HttpMethod GetHttpMethod(HttpMethodType HttpMethodType)
+        {
+            switch (HttpMethodType)
+            {
+                case HttpMethodType.Post:
+                    return HttpMethod.Post;
+                case HttpMethodType.Put:
+                    return HttpMethod.Put;
+                default:
+                    return HttpMethod.Get;
+            }
+        }
+
+        private static HttpContent FormContent(Dictionary<string, string> ContentDictionary, ContentType ContentType)
+        {
+            switch (ContentType)
+            {
+                case ContentType.Json:
+                    return new StringContent(JsonConvert.SerializeObject(ContentDictionary), Encoding.UTF8, "application/json");
+                case ContentType.URLEncoded:
+                    return new FormUrlEncodedContent(ContentDictionary);
+                case ContentType.MultiPartFormData:
+                    var MultipartContent = new MultipartFormDataContent();
+                    foreach (var Pair in ContentDictionary)
+                    {
+                        MultipartContent.Add(new StringContent(Pair.Value ?? string.Empty), Pair.Key);
+                    }
+                    return MultipartContent;
+                default:
+                    return new StringContent(string.Join("\n", ContentDictionary.Select(Pair => Pair.Key + "=" + Pair.Value)), Encoding.UTF8, "text/plain");
+            }
+        }
+
+        private System.Net.Http.HttpClient CreateHttpClient()
+        {
+            var Handler = new HttpClientHandler() { UseProxy = ProxyServerDetails.IsProxyGiven };
+            if (ProxyServerDetails.IsProxyGiven)
+            {
+                Handler.Proxy = new WebProxy(ProxyServerDetails.ProxyHost, ProxyServerDetails.ProxyPort);
+                if (!string.IsNullOrEmpty(ProxyServerDetails.ProxyUserName))
+                {
+                    Handler.Proxy.Credentials = new NetworkCredential(ProxyServerDetails.ProxyUserName, ProxyServerDetails.ProxyPassword);
+                }
+            }
+            return new System.Net.Http.HttpClient(Handler);
+        }
+
+        private void ProxyServerDetails_ReconnectHttpClient()
+        {
+            Logger.Info("Reconnecting the HTTP client with the proxy details");
+            // The old client is left to finish the requests already under way.
+            HttpClient = CreateHttpClient();
+        }
+
+        private void ProxyServerDetails_UnsubscribeAllEvents()
+        {
+            ProxyServerDetails.ReconnectHttpClient -= ProxyServerDetails_ReconnectHttpClient;
+            ProxyServerDetails.UnsubscribeAllEvents -= ProxyServerDetails_UnsubscribeAllEvents;
+        }
+    }
 }

@@ -1,4 +1,6 @@
 using System.Runtime.CompilerServices;
+using Serilog;
+using Serilog.Events;
 
 namespace ViewerUI.Services.Logging
 {
@@ -22,9 +24,39 @@ namespace ViewerUI.Services.Logging
         /// The compiler fills CallerMemberName and CallerLineNumber at each call site. Passing them
         /// explicitly overrides that.
         /// </summary>
-        void LogMessage(string Message, LogLevel Level,
+        void LogMessage(string Message, LogLevel Level = LogLevel.Info,
         [CallerMemberName] string CallerMemberName = "",
         [CallerLineNumber] int CallerLineNumber = 0);
         void DestroyLogger();
+    }
+
+    /// <summary>
+    /// Writes each message through Serilog to a file that rolls over daily.
+    /// </summary>
+    public class LoggerService : ILogger
+    {
+        private readonly Serilog.Core.Logger SerilogLogger;
+
+        public LoggerService(string LogFilePath)
+        {
+            SerilogLogger = new LoggerConfiguration()
+                .MinimumLevel.Verbose()
+                .WriteTo.File(LogFilePath, rollingInterval: RollingInterval.Day, outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff} [{Level:u3}] {CallerMemberName}:{CallerLineNumber} {Message:l}{NewLine}")
+                .CreateLogger();
+        }
+
+        public void LogMessage(string Message, LogLevel Level = LogLevel.Info,
+        [CallerMemberName] string CallerMemberName = "",
+        [CallerLineNumber] int CallerLineNumber = 0)
+        {
+            SerilogLogger.ForContext("CallerMemberName", CallerMemberName)
+                .ForContext("CallerLineNumber", CallerLineNumber)
+                .Write((LogEventLevel)Level, "{Message:l}", Message);
+        }
+
+        public void DestroyLogger()
+        {
+            SerilogLogger.Dispose();
+        }
     }
 }

@@ -42,7 +42,7 @@ namespace ViewerUI.Services.Notifications
             }
         }
 
-        public void ShowNewNotification(NotificationSeverity NotificationSeverity, string NotificationMessage, string HyperlinkMessage, CommandBase HyperlinkCommand)
+        public void ShowNewNotification(NotificationSeverity NotificationSeverity, string NotificationMessage, string HyperlinkMessage = "", CommandBase HyperlinkCommand = null)
         {
             try
             {

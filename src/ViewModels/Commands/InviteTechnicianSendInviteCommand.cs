@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Net;
 using ViewerUI.Services.Mail;
 using ViewerUI.Services.HttpClient;
-using ViewerUI.Services.Encoder;
 using System.Windows;
 using ViewerUI.Services.CrashHandler;
 

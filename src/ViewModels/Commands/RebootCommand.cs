@@ -23,8 +23,8 @@ namespace ViewerUI.ViewModels.Commands
         private readonly LicenseManager LicenseManager;
         private readonly CommandBase RequestControl;
         /// <summary>
-        /// UserConfirmedYes and EndSession are passed through to the confirmation dialog; this
-        /// class does not call them.
+        /// UserConfirmedYes is passed through to the confirmation dialog, which takes one command;
+        /// this class calls neither of them.
         /// </summary>
         private readonly CommandBase UserConfirmedYes;
         private readonly CommandBase EndSession;
@@ -144,7 +144,7 @@ namespace ViewerUI.ViewModels.Commands
 
                             // If no matching dialog is open, a new reboot confirmation is created,
                             // owned by the main window so it stays above it.
-                            AreYouSure = new AreYouSure(AreYouSureDialogType.RebootRemoteComputer, UserConfirmedYes, EndSession);
+                            AreYouSure = new AreYouSure(AreYouSureDialogType.RebootRemoteComputer, UserConfirmedYes);
                             AreYouSure.Owner = Application.Current.MainWindow;
                             AreYouSure.Show();
 

@@ -23,7 +23,7 @@ namespace ViewerUI.ViewModels.Commands
         private readonly LicenseManager LicenseManager;
         private readonly CommandBase RequestControl;
         /// <summary>
-        /// UserConfirmedYes and EndSession are only handed to the confirmation dialog here.
+        /// Only UserConfirmedYes is handed to the confirmation dialog, which takes one command.
         /// </summary>
         private readonly CommandBase UserConfirmedYes;
         private readonly CommandBase EndSession;
@@ -143,7 +143,7 @@ namespace ViewerUI.ViewModels.Commands
 
                             // A fresh safe-mode confirmation is built when none is open. It is
                             // owned by the main window.
-                            AreYouSure = new AreYouSure(AreYouSureDialogType.SafeModeRebootRemoteComputer, UserConfirmedYes, EndSession);
+                            AreYouSure = new AreYouSure(AreYouSureDialogType.SafeModeRebootRemoteComputer, UserConfirmedYes);
         
                             AreYouSure.Owner = Application.Current.MainWindow;
                             AreYouSure.Show();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using ViewerUI.Models;
-using ViewerUI.Services.Encoder;
 using ViewerUI.Services.HttpClient;
 using ViewerUI.Services.Notifications;
 using ViewerUI.Services.CrashHandler;
