@@ -62,10 +62,11 @@ namespace ViewerUI.Models.FeatureDetails
         {
             try
             {
-                // The && binds tighter than "or" inside the pattern: the rule is (NotConfigured or
-                // StorageFull) and OnDemand. For example, StorageFull with OnDemand gives true,
-                // and StorageFull with Disabled gives false.
-                CanIShowThisFeature = RecordStatus is RecordStatus.NotConfigured or RecordStatus.StorageFull && RecordingType is RecordingType.OnDemand;
+                // The && binds tighter than "or" inside the pattern: the rule is (Enabled or
+                // StorageFull) and OnDemand, the two states SessionRecordingCommand acts on. For
+                // example, StorageFull with OnDemand gives true, and StorageFull with Disabled
+                // gives false.
+                CanIShowThisFeature = RecordStatus is RecordStatus.Enabled or RecordStatus.StorageFull && RecordingType is RecordingType.OnDemand;
             }
             catch (Exception Ex)
             {
