@@ -493,7 +493,7 @@ namespace ViewerUI.Views
         {
             try
             {
-                Process.Start("https://www.viewer-vendor.example/product-roadmap-add-details.html?id=50");
+                Process.Start(new ProcessStartInfo("https://www.viewer-vendor.example/product-roadmap-add-details.html?id=50") { UseShellExecute = true });
             }
             catch (Exception exception)
             {

@@ -52,7 +52,7 @@ namespace ViewerUI.Dialogs.UserControls
             {
                 // Opens the link with the shell's default handler; a failure to start goes to the
                 // crash handler.
-                Process.Start(TroubleshootElevateToAdminModeLink);
+                Process.Start(new ProcessStartInfo(TroubleshootElevateToAdminModeLink) { UseShellExecute = true });
             }
             catch(Exception ex)
             {

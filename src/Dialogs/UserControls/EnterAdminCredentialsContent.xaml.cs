@@ -455,7 +455,7 @@ namespace ViewerUI.Dialogs.UserControls
         {
             try
             {
-                Process.Start(LearnMoreLink);
+                Process.Start(new ProcessStartInfo(LearnMoreLink) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

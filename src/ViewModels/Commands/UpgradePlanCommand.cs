@@ -17,9 +17,8 @@ namespace ViewerUI.ViewModels.Commands
         {
             try
             {
-                // On .NET Framework, Process.Start with a URL opens the default browser through
-                // the shell.
-                Process.Start(UpgradePlanLink);
+                // The shell opens the URL in the default browser.
+                Process.Start(new ProcessStartInfo(UpgradePlanLink) { UseShellExecute = true });
             }//try
             catch (Exception ex)
             {
