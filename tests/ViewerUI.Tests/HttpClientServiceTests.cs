@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using ViewerUI.Models;
+using ViewerUI.Services.HttpClient;
+using Xunit;
+
+namespace ViewerUI.Tests
+{
+    public class HttpClientServiceTests
+    {
+        private readonly EngineSession Session = new EngineSession();
+
+        private HttpClientService CreateClient(string WebServer)
+        {
+            Session.SessionDetails.WebServer = WebServer;
+            Session.SessionDetails.SessionToken = "token-1";
+            return new HttpClientService(Session.SessionDetails, new ProxyServerDetails(WebServer, Session.Processor));
+        }
+
+        [Fact]
+        public async Task SessionConfigIsPostedForTheSessionWithItsTokenAndTheAnswerReturned()
+        {
+            var Server = new RecordingHttpServer("{\"representation\":{}}");
+
+            string Response = await CreateClient(Server.Address).MakeHttpRequestForNonFileContentType(APIType.SessionConfig, null, null, ContentType.PlainText, HttpMethodType.Post);
+            await Server.Served;
+
+            Assert.Equal("{\"representation\":{}}", Response);
+            Assert.Equal("POST /api/v1/sessions/123456789/config HTTP/1.1", Server.RequestLine);
+            Assert.Equal("Bearer token-1", Server.Headers["Authorization"]);
+        }
+
+        [Fact]
+        public async Task SessionNotesArePutAsJson()
+        {
+            var Server = new RecordingHttpServer("{}");
+            var Notes = new Dictionary<string, string>() { { "id", "123456789" }, { "notes", "Rebooted twice" } };
+
+            await CreateClient(Server.Address).MakeHttpRequestForNonFileContentType(APIType.SendSessionNotes, null, Notes, ContentType.Json, HttpMethodType.Put);
+            await Server.Served;
+
+            Assert.Equal("PUT /api/v1/sessions/123456789/notes HTTP/1.1", Server.RequestLine);
+            Assert.StartsWith("application/json", Server.Headers["Content-Type"]);
+            Assert.Equal("Rebooted twice", JObject.Parse(Server.Body)["notes"].ToObject<string>());
+        }
+
+        [Fact]
+        public async Task QueryValuesGoEscapedOnTheUrl()
+        {
+            var Server = new RecordingHttpServer("{}");
+            var Query = new Dictionary<string, string>() { { "public_key", "a+b/c=" } };
+
+            await CreateClient(Server.Address).MakeHttpRequestForNonFileContentType(APIType.GetCredentialsFromCredentialManager, Query, null, ContentType.Json, HttpMethodType.Get);
+            await Server.Served;
+
+            Assert.Equal("GET /api/v1/sessions/123456789/credentials?public_key=a%2Bb%2Fc%3D HTTP/1.1", Server.RequestLine);
+            Assert.Equal("", Server.Body);
+        }
+
+        [Fact]
+        public async Task RequestsGoThroughTheProxyTheEngineGives()
+        {
+            var Proxy = new RecordingHttpServer("{}");
+            HttpClientService Client = CreateClient("http://support.invalid");
+
+            await Session.SendData(new { DataKey = "UpdateProxyServerDetails", IsProxyGiven = true, ProxyHost = "127.0.0.1", ProxyPort = Proxy.Port, ProxyUserName = "", ProxyPassword = "" });
+            await Client.MakeHttpRequestForNonFileContentType(APIType.SessionProperties, null, null, ContentType.PlainText, HttpMethodType.Get);
+            await Proxy.Served;
+
+            Assert.Equal("GET http://support.invalid/api/v1/sessions/123456789/properties HTTP/1.1", Proxy.RequestLine);
+        }
+    }
+}
