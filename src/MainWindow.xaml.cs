@@ -163,6 +163,21 @@ namespace ViewerUI
             }
         }
 
+        /// <summary>
+        /// The remote system's details are asked for until the engine has sent them.
+        /// </summary>
+        private void RemoteSystemDetails_ToolTipOpening(object sender, System.Windows.Controls.ToolTipEventArgs e)
+        {
+            try
+            {
+                MainViewModel?.MenuItemsCommandsHelper.GetDeviceDetails.Execute(this);
+            }
+            catch (Exception Ex)
+            {
+                CrashHandler.Instance.HandleCrash(CrashHandlingArgument.RelaunchNewUI, Ex);
+            }
+        }
+
         private void MainViewModel_StartSessionDurationTimer(object sender, DateTime SharingStartedTime)
         {
             try

@@ -28,6 +28,7 @@ namespace ViewerUI.Dialogs.UserControls
             {
                 InitializeComponent();
                 this.RequestControl = RequestControl;
+                DataContext = this;
                 (this.RequestControl as RequestControlCommand).CloseControlRestrictionDialog += ControlRestrictionContent_CloseControlRestrictionDialog;
             }
             catch (Exception ex)

@@ -39,6 +39,7 @@ namespace ViewerUI.Dialogs.UserControls
                 InitializeComponent();
 
                 this.KeepSessionIdleSessionTimeout = KeepSessionIdleSessionTimeout;
+                DataContext = this;
                 (KeepSessionIdleSessionTimeout as KeepSessionIdleSessionTimeoutCommand).CloseIdleSessionTimeoutDialog += IdleSessionTimeoutConfirmation_CloseIdleSessionTimeoutDialog;
 
                 InitializeDispatcherTimer();
