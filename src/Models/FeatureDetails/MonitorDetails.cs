@@ -205,9 +205,7 @@ namespace ViewerUI.Models.FeatureDetails
                 MonitorCount = 1;
                 IsMonitorPopoutEnabled = false;
 
-                // No subscription to UnsubscribeAllEvents is made here. The teardown handler below
-                // can therefore never run through that event, and UpdateMonitorCount is not
-                // detached by it either.
+                this.RenderingEngineMsgsProcessor.UnsubscribeAllEvents += RenderingEngineMsgsProcessor_UnsubscribeAllEvents;
                 this.AgentDetails.CPFeaturesUpdated += AgentDetails_CPFeaturesUpdated;
                 this.RenderingEngineMsgsProcessor.UpdateIsChooseMonitorEnabled += RenderingEngineMsgsProcessor_UpdateIsChooseMonitorEnabled;
                 this.LicenseManager.UpdateCanIShowChooseMonitor += LicenseManager_UpdateCanIShowChooseMonitor;
@@ -267,6 +265,7 @@ namespace ViewerUI.Models.FeatureDetails
                 RenderingEngineMsgsProcessor.UpdateAgentResolution -= RenderingEngineMsgsProcessor_UpdateAgentResolution;
                 RenderingEngineMsgsProcessor.UpdateMonitorResolutionDetails -= RenderingEngineMsgsProcessor_UpdateMonitorResolutionDetails;
                 RenderingEngineMsgsProcessor.UpdateCurrentMonitor -= RenderingEngineMsgsProcessor_UpdateCurrentMonitor;
+                RenderingEngineMsgsProcessor.UpdateMonitorCount -= RenderingEngineMsgsProcessor_UpdateMonitorCount;
                 RenderingEngineMsgsProcessor.UpdateMonitorDetails -= RenderingEngineMsgsProcessor_UpdateMonitorDetails;
 
                 AgentDetails.CPFeaturesUpdated -= AgentDetails_CPFeaturesUpdated;

@@ -114,10 +114,10 @@ namespace ViewerUI.ViewModels.Commands
                 }
                 else if (AtTheRateIndex >= 0)
                 {
-                    // The part before '@' is taken as the domain, so "corp@bob" gives DomainName
-                    // "corp" and UserName "bob".
-                    DomainName = CredentialName.Substring(0, AtTheRateIndex);
-                    UserName = CredentialName.Substring(AtTheRateIndex + 1);
+                    // A user principal name: "bob@corp" gives UserName "bob" and DomainName
+                    // "corp".
+                    UserName = CredentialName.Substring(0, AtTheRateIndex);
+                    DomainName = CredentialName.Substring(AtTheRateIndex + 1);
                 }
                 else
                 {
