@@ -121,6 +121,8 @@ namespace ViewerUI.ViewModels.Commands
                 }
                 else
                 {
+                    // No domain: one left from an earlier credential name does not carry over.
+                    DomainName = null;
                     UserName = CredentialName;
                 }
             }//try
