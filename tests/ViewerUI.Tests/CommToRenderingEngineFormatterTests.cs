@@ -25,6 +25,15 @@ namespace ViewerUI.Tests
         }
 
         [Fact]
+        public void ACrashIsReportedWithTheSharingStartAndTheViewersProcess()
+        {
+            string CrashData = Formatter.FormCrashDataProtocol("2026-01-31 13:05:09", 4242);
+
+            Assert.Equal("{\"SharingStartedTime\":\"2026-01-31 13:05:09\",\"UIProcessID\":4242}", CrashData);
+            Assert.Equal(15, JObject.Parse(Formatter.FormSendDataProtocol(UIEventsToRenderingEngine.ViewerUICrash, CrashData))["eEvent"].ToObject<int>());
+        }
+
+        [Fact]
         public void AdminCredentialsGoAsALoginRequestWithTheEncryptedValues()
         {
             JObject Request = JObject.Parse(Formatter.FormEnterAdminCredentialsRequestProtocol(1001, "LOGIN", "CORP", "enc-user", "enc-pass", "public-key"));
