@@ -96,6 +96,19 @@ namespace ViewerUI.Tests
         }
 
         [Fact]
+        public async Task AfterTeardownTheMonitorDetailsNoLongerFollowTheEngine()
+        {
+            var MonitorDetails = new MonitorDetails(Session.Processor, new LicenseManager(Session.SessionDetails, Session.Processor), new AgentDetails(Session.Processor, false));
+
+            Session.Processor.TriggerUnsubscribeAllEvents();
+            await Session.SendData(new { DataKey = "MonitorCount", MonitorCount = 3 });
+            await Session.SendData(new { DataKey = "CurrentMonitor", CurrentMonitor = 2 });
+
+            Assert.Equal(1, MonitorDetails.MonitorCount);
+            Assert.Equal(1, MonitorDetails.CurrentMonitor);
+        }
+
+        [Fact]
         public async Task ANotificationReachesTheViewerWithItsSeverityTextAndLink()
         {
             JObject Notification = null;
