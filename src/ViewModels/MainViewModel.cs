@@ -2099,13 +2099,14 @@ namespace ViewerUI.ViewModels
 
         /// <summary>
         /// On failure this returns an empty string after logging, and the crash handler is invoked.
+        /// Callers on the UI thread wait on its Result, so it does not resume on that thread.
         /// </summary>
         private async Task<string> GetSessionPropsFromServer()
         {
             string SessionPropsAPIResponse = string.Empty;
             try
             {
-                SessionPropsAPIResponse = await HttpClientService.MakeHttpRequestForNonFileContentType(APIType.SessionProperties, null, null, ContentType.PlainText, HttpMethodType.Get);
+                SessionPropsAPIResponse = await HttpClientService.MakeHttpRequestForNonFileContentType(APIType.SessionProperties, null, null, ContentType.PlainText, HttpMethodType.Get).ConfigureAwait(false);
             }
             catch (Exception e)
             {

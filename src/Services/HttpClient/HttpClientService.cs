@@ -127,9 +127,10 @@ namespace ViewerUI.Services.HttpClient
                         Request.Headers.TryAddWithoutValidation("Authorization", "Bearer " + SessionDetails.SessionToken);
                     }
 
-                    using (HttpResponseMessage Response = await HttpClient.SendAsync(Request))
+                    // Callers on the UI thread wait on the result, so nothing here resumes on it.
+                    using (HttpResponseMessage Response = await HttpClient.SendAsync(Request).ConfigureAwait(false))
                     {
-                        string ResponseContent = await Response.Content.ReadAsStringAsync();
+                        string ResponseContent = await Response.Content.ReadAsStringAsync().ConfigureAwait(false);
                         if (Response.IsSuccessStatusCode)
                         {
                             return ResponseContent;
