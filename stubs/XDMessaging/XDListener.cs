@@ -82,6 +82,9 @@ namespace XDMessaging
                 }
                 catch (IOException)
                 {
+                    // The sender went away mid-message, or the pipe could not be opened: try again
+                    // shortly.
+                    await Task.Delay(100);
                     continue;
                 }
 
