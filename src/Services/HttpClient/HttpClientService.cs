@@ -9,6 +9,7 @@ using System.Windows;
 using Newtonsoft.Json;
 using ViewerUI.Models;
 using ViewerUI.Services.Logging;
+using ViewerUI.Services.CrashHandler;
 
 namespace ViewerUI.Services.HttpClient
 {
@@ -105,11 +106,18 @@ namespace ViewerUI.Services.HttpClient
 
         public HttpClientService(SessionDetails SessionDetails, ProxyServerDetails ProxyServerDetails)
         {
-            this.SessionDetails = SessionDetails;
-            this.ProxyServerDetails = ProxyServerDetails;
-            HttpClient = CreateHttpClient();
-            this.ProxyServerDetails.ReconnectHttpClient += ProxyServerDetails_ReconnectHttpClient;
-            this.ProxyServerDetails.UnsubscribeAllEvents += ProxyServerDetails_UnsubscribeAllEvents;
+            try
+            {
+                this.SessionDetails = SessionDetails;
+                this.ProxyServerDetails = ProxyServerDetails;
+                HttpClient = CreateHttpClient();
+                this.ProxyServerDetails.ReconnectHttpClient += ProxyServerDetails_ReconnectHttpClient;
+                this.ProxyServerDetails.UnsubscribeAllEvents += ProxyServerDetails_UnsubscribeAllEvents;
+            }
+            catch (Exception Ex)
+            {
+                CrashHandler.CrashHandler.Instance?.HandleCrash(CrashHandlingArgument.RelaunchNewUI, Ex);
+            }
         }
 
         public async Task<string> MakeHttpRequestForNonFileContentType(APIType APIType, Dictionary<string, string> QueryDictionary, Dictionary<string, string> ContentDictionary, ContentType ContentType, HttpMethodType HttpMethodType)
@@ -215,15 +223,29 @@ namespace ViewerUI.Services.HttpClient
 
         private void ProxyServerDetails_ReconnectHttpClient()
         {
-            Logger.Info("Reconnecting the HTTP client with the proxy details");
-            // The old client is left to finish the requests already under way.
-            HttpClient = CreateHttpClient();
+            try
+            {
+                Logger.Info("Reconnecting the HTTP client with the proxy details");
+                // The old client is left to finish the requests already under way.
+                HttpClient = CreateHttpClient();
+            }
+            catch (Exception Ex)
+            {
+                CrashHandler.CrashHandler.Instance?.HandleCrash(CrashHandlingArgument.RelaunchNewUI, Ex);
+            }
         }
 
         private void ProxyServerDetails_UnsubscribeAllEvents()
         {
-            ProxyServerDetails.ReconnectHttpClient -= ProxyServerDetails_ReconnectHttpClient;
-            ProxyServerDetails.UnsubscribeAllEvents -= ProxyServerDetails_UnsubscribeAllEvents;
+            try
+            {
+                ProxyServerDetails.ReconnectHttpClient -= ProxyServerDetails_ReconnectHttpClient;
+                ProxyServerDetails.UnsubscribeAllEvents -= ProxyServerDetails_UnsubscribeAllEvents;
+            }
+            catch (Exception Ex)
+            {
+                Logger.Fatal($"Fatal Error: {Ex.StackTrace}\nErrorMessage: {Ex.Message}");
+            }
         }
     }
 }
