@@ -11,10 +11,14 @@ namespace ViewerControlLibrary
     }
 
     /// <summary>
-    /// A button that shows an image only.
+    /// A button that shows an image only; without one it shows an ellipsis glyph.
     /// </summary>
     public class IconOnlyButton : Button
     {
+        public IconOnlyButton()
+        {
+            Content = "\u2026";
+        }
     }
 
     /// <summary>

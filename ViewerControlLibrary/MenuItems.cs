@@ -1,5 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+using System.Windows.Media;
 
 namespace ViewerControlLibrary
 {
@@ -25,14 +28,10 @@ namespace ViewerControlLibrary
     }
 
     /// <summary>
-    /// An entry that only shows its header and cannot be clicked.
+    /// An entry that only shows its header.
     /// </summary>
     public class HeaderOnlyMenuItem : MenuItem
     {
-        public HeaderOnlyMenuItem()
-        {
-            IsHitTestVisible = false;
-        }
     }
 
     /// <summary>
@@ -58,27 +57,69 @@ namespace ViewerControlLibrary
     }
 
     /// <summary>
-    /// An entry that expands to show its children. While AutoHideSiblingExpansion is set, showing
-    /// this expansion hides the expansions of its siblings.
+    /// An entry that shows its children beneath its header while ShowExpansion is set; a click on
+    /// the header shows or hides them. While AutoHideSiblingExpansion is set, showing this
+    /// expansion hides the expansions of its siblings.
     /// </summary>
     public class SubMenuItemWithExpansion : MenuItem
     {
+        public static readonly DependencyProperty ShowExpansionProperty = DependencyProperty.Register(nameof(ShowExpansion), typeof(bool), typeof(SubMenuItemWithExpansion), new PropertyMetadata(false, OnShowExpansionChanged));
+
+        private static readonly ControlTemplate ExpansionTemplate = CreateExpansionTemplate();
+
         public bool AutoHideSiblingExpansion { get; set; } = true;
 
         public bool ShowExpansion
         {
-            get { return IsSubmenuOpen; }
-            set { IsSubmenuOpen = value; }
+            get { return (bool)GetValue(ShowExpansionProperty); }
+            set { SetValue(ShowExpansionProperty, value); }
         }
 
-        protected override void OnSubmenuOpened(RoutedEventArgs e)
+        public SubMenuItemWithExpansion()
         {
-            base.OnSubmenuOpened(e);
-            if (AutoHideSiblingExpansion && ItemsControl.ItemsControlFromItemContainer(this) is ItemsControl Parent)
+            Template = ExpansionTemplate;
+        }
+
+        /// <summary>
+        /// The header on top and, beneath it, the children in a scroll viewer, so a group whose
+        /// height is capped scrolls.
+        /// </summary>
+        private static ControlTemplate CreateExpansionTemplate()
+        {
+            var Header = new FrameworkElementFactory(typeof(ContentPresenter));
+            Header.SetValue(DockPanel.DockProperty, Dock.Top);
+            Header.SetValue(MarginProperty, new Thickness(8, 6, 8, 6));
+            Header.SetValue(ContentPresenter.ContentProperty, new TemplateBindingExtension(HeaderProperty));
+            var Expansion = new FrameworkElementFactory(typeof(ScrollViewer));
+            Expansion.SetValue(ScrollViewer.VerticalScrollBarVisibilityProperty, ScrollBarVisibility.Auto);
+            Expansion.SetBinding(VisibilityProperty, new Binding(nameof(ShowExpansion)) { RelativeSource = RelativeSource.TemplatedParent, Converter = new BooleanToVisibilityConverter() });
+            Expansion.AppendChild(new FrameworkElementFactory(typeof(ItemsPresenter)));
+            var Group = new FrameworkElementFactory(typeof(DockPanel));
+            Group.SetValue(Panel.BackgroundProperty, Brushes.Transparent);
+            Group.AppendChild(Header);
+            Group.AppendChild(Expansion);
+            return new ControlTemplate(typeof(SubMenuItemWithExpansion)) { VisualTree = Group };
+        }
+
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            if (ContainerFromElement(this, e.OriginalSource as DependencyObject) == null)
+            {
+                ShowExpansion = !ShowExpansion;
+                e.Handled = true;
+                return;
+            }
+            base.OnMouseLeftButtonDown(e);
+        }
+
+        private static void OnShowExpansionChanged(DependencyObject Item, DependencyPropertyChangedEventArgs e)
+        {
+            var Shown = (SubMenuItemWithExpansion)Item;
+            if ((bool)e.NewValue && Shown.AutoHideSiblingExpansion && ItemsControlFromItemContainer(Shown) is ItemsControl Parent)
             {
                 foreach (var Sibling in Parent.Items)
                 {
-                    if (Sibling is SubMenuItemWithExpansion Expansion && Expansion != this)
+                    if (Sibling is SubMenuItemWithExpansion Expansion && Expansion != Shown)
                     {
                         Expansion.ShowExpansion = false;
                     }

@@ -1525,20 +1525,22 @@ namespace ViewerUI.ViewModels
         {
             try
             {
-                // Without control permission, Caps Lock is not sent. The technician is offered a
-                // request-control link instead.
-                if (!ViewerPermissions.CheckIfControlAvailable())
-                {
-                    NotificationService.ShowNewNotification(Commands.NotificationSeverity.Warning
-                        , Application.Current.Resources["CantCaptureMouseOrKeyboardEventsSinceNoControl"].ToString()
-                        , Application.Current.Resources["ClickHere"].ToString()
-                        , MenuItemsCommandsHelper.RequestControl
-                    );
-                    return;
-                }
-
                 if (ShouldForegroundWindowAcceptKeyboardEvent())
                 {
+                    // Without control permission, Caps Lock is not sent. Unless it was typed in
+                    // the search box, the technician is offered a request-control link instead.
+                    if (!ViewerPermissions.CheckIfControlAvailable())
+                    {
+                        if (!ViewerUIStates.IsSearchBoxFocused)
+                        {
+                            NotificationService.ShowNewNotification(Commands.NotificationSeverity.Warning
+                                , Application.Current.Resources["CantCaptureMouseOrKeyboardEventsSinceNoControl"].ToString()
+                                , Application.Current.Resources["ClickHere"].ToString()
+                                , MenuItemsCommandsHelper.RequestControl
+                            );
+                        }
+                        return;
+                    }
 
                     // This short wait means the key message is sent after the current handler has
                     // returned, not inside it.
@@ -1583,30 +1585,30 @@ namespace ViewerUI.ViewModels
 
         /// <summary>
         /// True means the key was handled here and should not be processed further. That covers a
-        /// key that was sent, a key that was refused because control is not available, and an
-        /// exception. False means the key was not forwarded because the foreground check failed or
-        /// the search box has focus.
+        /// key meant for the remote screen that was sent or refused because control is not
+        /// available, and an exception. False means the key was not meant for the remote screen
+        /// because the foreground check failed or the search box has focus.
         /// </summary>
         public bool HandleKeyboardEvent(bool IsKeyUp, int VirtualKeyCode, bool UseHotKeyMethod = false)
         {
             try
             {
-                if (!ViewerPermissions.CheckIfControlAvailable())
-                {
-                    NotificationService.ShowNewNotification(Commands.NotificationSeverity.Warning
-                        , Application.Current.Resources["CantCaptureMouseOrKeyboardEventsSinceNoControl"].ToString()
-                        , Application.Current.Resources["ClickHere"].ToString()
-                        , MenuItemsCommandsHelper.RequestControl
-                    );
-                    return true;
-                }
-
                 if (ShouldForegroundWindowAcceptKeyboardEvent())
                 {
                     // While the search box has focus, typed keys stay local instead of going to
                     // the remote machine.
                     if (!ViewerUIStates.IsSearchBoxFocused)
                     {
+                        if (!ViewerPermissions.CheckIfControlAvailable())
+                        {
+                            NotificationService.ShowNewNotification(Commands.NotificationSeverity.Warning
+                                , Application.Current.Resources["CantCaptureMouseOrKeyboardEventsSinceNoControl"].ToString()
+                                , Application.Current.Resources["ClickHere"].ToString()
+                                , MenuItemsCommandsHelper.RequestControl
+                            );
+                            return true;
+                        }
+
                         string MsgToRenderingEngine = string.Empty;
                         // The hot-key variant sends a different pair of protocol events for the
                         // same key code, so the rendering engine can tell the two input paths

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Net;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using ViewerUI.Models;
@@ -46,16 +47,17 @@ namespace ViewerUI.Tests
         }
 
         [Fact]
-        public async Task QueryValuesGoEscapedOnTheUrl()
+        public async Task TheInvitedTechniciansAddressReachesTheServerAsTyped()
         {
             var Server = new RecordingHttpServer("{}");
-            var Query = new Dictionary<string, string>() { { "public_key", "a+b/c=" } };
+            var Query = new Dictionary<string, string>() { { "email", "tech+1@example.com" } };
 
-            await CreateClient(Server.Address).MakeHttpRequestForNonFileContentType(APIType.GetCredentialsFromCredentialManager, Query, null, ContentType.Json, HttpMethodType.Get);
+            await CreateClient(Server.Address).MakeHttpRequestForNonFileContentType(APIType.InviteTechnician, Query, null, ContentType.PlainText, HttpMethodType.Post);
             await Server.Served;
 
-            Assert.Equal("GET /api/v1/sessions/123456789/credentials?public_key=a%2Bb%2Fc%3D HTTP/1.1", Server.RequestLine);
-            Assert.Equal("", Server.Body);
+            string Target = Server.RequestLine.Split(' ')[1];
+            Assert.StartsWith("/api/v1/sessions/123456789/invite_technician?email=", Target);
+            Assert.Equal("tech+1@example.com", WebUtility.UrlDecode(Target.Substring(Target.IndexOf('=') + 1)));
         }
 
         [Fact]

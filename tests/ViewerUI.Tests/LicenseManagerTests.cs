@@ -35,11 +35,12 @@ namespace ViewerUI.Tests
         {
             var InviteTechnicianDetails = new InviteTechnicianDetails(Session.Processor, LicenseManager);
             var ChatDetails = new ChatDetails(Session.Processor, LicenseManager);
+            var RemoteControlDetails = new RemoteControlDetails(Session.Processor, LicenseManager);
 
             await SendSubscription(new
             {
                 permissions = new { module = "REMOTE_SUPPORT", features = new[] { "SESSION_TRANSFER_OR_INVITE_TECHNICIAN" } },
-                remote_support_license = new { edition = "STANDARD", features = new[] { "SESSION_TRANSFER_OR_INVITE_TECHNICIAN", "FILE_TRANSFER" } },
+                remote_support_license = new { edition = "STANDARD", features = new[] { "SESSION_TRANSFER_OR_INVITE_TECHNICIAN", "FILE_TRANSFER", "KEYBOARD_AND_MOUSE_CONTROL" } },
                 client_details = new { emailId = "tech@example.com" }
             });
             LicenseManager.UpdateUIBasedOnLicense();
@@ -50,6 +51,7 @@ namespace ViewerUI.Tests
             Assert.True(LicenseManager.CanIShowThisFeature(FeaturesList.FileTransferFull));
             Assert.True(InviteTechnicianDetails.CanIShowThisFeature);
             Assert.False(ChatDetails.CanIShowThisFeature);
+            Assert.True(RemoteControlDetails.CanIShowThisFeature);
             Assert.Equal("Standard", LicenseManager.GetEditionName());
             Assert.Equal("tech@example.com", Session.SessionDetails.TechnicianEmail);
         }

@@ -39,6 +39,7 @@ namespace ViewerUI.Dialogs.UserControls
             {
                 InitializeComponent();
                 this.CanShowChooseFromCredentialManager = CanShowChooseFromCredentialManager;
+                ChooseFromCredentialManagerButton.Visibility = CanShowChooseFromCredentialManager ? Visibility.Visible : Visibility.Collapsed;
                 IsCredentialsProvidedFromCredentialManager = false;
                 this.ChooseFromCredentialManager = ChooseFromCredentialManager;
                 this.ApplyCredentials = ApplyCredentials;

@@ -207,10 +207,18 @@ namespace ViewerUI.Models.AgentDetails
             }
         }
 
+        private string _OsVersion;
         public string OsVersion
         {
-            get;
-            set;
+            get { return _OsVersion; }
+            set
+            {
+                if (_OsVersion != value)
+                {
+                    _OsVersion = value;
+                    OnPropertyChanged("OsVersion");
+                }
+            }
         }
 
         public string SerialNumber

@@ -8,8 +8,7 @@ using ViewerUI.ViewModels;
 namespace ViewerUI.Models.FeatureDetails
 {
     /// <summary>
-    /// Holds only the visibility flag for remote control; nothing in this class subscribes to any
-    /// event, so CanIShowThisFeature stays false unless set from outside.
+    /// Holds only the visibility flag for remote control; it follows the licence.
     /// </summary>
     public class RemoteControlDetails : ViewModelBase
     {
@@ -32,12 +31,39 @@ namespace ViewerUI.Models.FeatureDetails
             {
                 this.LicenseManager = LicenseManager;
                 this.RenderingEngineMsgsProcessor = RenderingEngineMsgsProcessor;
+                this.RenderingEngineMsgsProcessor.UnsubscribeAllEvents += RenderingEngineMsgsProcessor_UnsubscribeAllEvents;
+                this.LicenseManager.UpdateCanIShowRemoteControl += LicenseManager_UpdateCanIShowRemoteControl;
 
                 Logger.Info("Remote Control Details initialized successfully");
             }
             catch (Exception e)
             {
                 CrashHandler.Instance.HandleCrash(CrashHandlingArgument.RelaunchNewUI, e);
+            }
+        }
+
+        private void RenderingEngineMsgsProcessor_UnsubscribeAllEvents()
+        {
+            try
+            {
+                RenderingEngineMsgsProcessor.UnsubscribeAllEvents -= RenderingEngineMsgsProcessor_UnsubscribeAllEvents;
+                LicenseManager.UpdateCanIShowRemoteControl -= LicenseManager_UpdateCanIShowRemoteControl;
+            }
+            catch (Exception ex)
+            {
+                Logger.Fatal($"Fatal Error: {ex.StackTrace}\nErrorMessage: {ex.Message}", "RenderingEngineMsgsProcessor_UnsubscribeAllEvents");
+            }
+        }
+
+        private void LicenseManager_UpdateCanIShowRemoteControl(object sender, bool CanIShowThisFeature)
+        {
+            try
+            {
+                this.CanIShowThisFeature = CanIShowThisFeature;
+            }
+            catch (Exception ex)
+            {
+                CrashHandler.Instance.HandleCrash(CrashHandlingArgument.RelaunchNewUI, ex);
             }
         }
     }

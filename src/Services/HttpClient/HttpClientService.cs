@@ -128,7 +128,8 @@ namespace ViewerUI.Services.HttpClient
                 {
                     if (ContentDictionary != null)
                     {
-                        Request.Content = FormContent(ContentDictionary, ContentType);
+                        // Every request with a body sends it as JSON.
+                        Request.Content = new StringContent(JsonConvert.SerializeObject(ContentDictionary), Encoding.UTF8, "application/json");
                     }
                     if (!string.IsNullOrEmpty(SessionDetails.SessionToken))
                     {
@@ -184,26 +185,6 @@ namespace ViewerUI.Services.HttpClient
                     return HttpMethod.Put;
                 default:
                     return HttpMethod.Get;
-            }
-        }
-
-        private static HttpContent FormContent(Dictionary<string, string> ContentDictionary, ContentType ContentType)
-        {
-            switch (ContentType)
-            {
-                case ContentType.Json:
-                    return new StringContent(JsonConvert.SerializeObject(ContentDictionary), Encoding.UTF8, "application/json");
-                case ContentType.URLEncoded:
-                    return new FormUrlEncodedContent(ContentDictionary);
-                case ContentType.MultiPartFormData:
-                    var MultipartContent = new MultipartFormDataContent();
-                    foreach (var Pair in ContentDictionary)
-                    {
-                        MultipartContent.Add(new StringContent(Pair.Value ?? string.Empty), Pair.Key);
-                    }
-                    return MultipartContent;
-                default:
-                    return new StringContent(string.Join("\n", ContentDictionary.Select(Pair => Pair.Key + "=" + Pair.Value)), Encoding.UTF8, "text/plain");
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using System.Net;
 using ViewerUI.Services.Mail;
 using ViewerUI.Services.HttpClient;
 using System.Windows;
@@ -56,9 +55,6 @@ namespace ViewerUI.ViewModels.Commands
             String Response;
             try
             {
-                // The address is URL-encoded before it goes into the form data, so characters such
-                // as "+" or "@" reach the server intact.
-                EmailID = WebUtility.UrlEncode(EmailID);
                 Dictionary<String, String> DataDictionary = new Dictionary<string, string>()
                 {
                     {"email" ,EmailID },
