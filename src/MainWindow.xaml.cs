@@ -70,7 +70,14 @@ namespace ViewerUI
         /// </summary>
         private void MainWindow_SourceInitialized(object sender, EventArgs e)
         {
-            HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(WndProc);
+            try
+            {
+                HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(WndProc);
+            }
+            catch (Exception Ex)
+            {
+                CrashHandler.Instance.HandleCrash(CrashHandlingArgument.RelaunchNewUI, Ex);
+            }
         }
 
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
@@ -195,7 +202,14 @@ namespace ViewerUI
 
         private void SessionDurationTimer_Tick(object sender, EventArgs e)
         {
-            ShowSessionDuration();
+            try
+            {
+                ShowSessionDuration();
+            }
+            catch (Exception Ex)
+            {
+                CrashHandler.Instance.HandleCrash(CrashHandlingArgument.RelaunchNewUI, Ex);
+            }
         }
 
         /// <summary>

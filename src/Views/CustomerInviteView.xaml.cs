@@ -45,7 +45,14 @@ namespace ViewerUI.Views
         /// </summary>
         private void CustomerInviteViewModel_SessionExpiryTimerAboutToExpire()
         {
-            KeyValidTill.Foreground = Brushes.Red;
+            try
+            {
+                KeyValidTill.Foreground = Brushes.Red;
+            }
+            catch (Exception ex)
+            {
+                CrashHandler.Instance.HandleCrash(CrashHandlingArgument.RelaunchNewUI, ex);
+            }
         }
     }
 }

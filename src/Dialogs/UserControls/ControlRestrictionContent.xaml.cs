@@ -28,7 +28,6 @@ namespace ViewerUI.Dialogs.UserControls
             {
                 InitializeComponent();
                 this.RequestControl = RequestControl;
-                DataContext = this;
                 (this.RequestControl as RequestControlCommand).CloseControlRestrictionDialog += ControlRestrictionContent_CloseControlRestrictionDialog;
             }
             catch (Exception ex)

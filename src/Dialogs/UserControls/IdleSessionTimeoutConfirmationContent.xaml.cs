@@ -39,7 +39,6 @@ namespace ViewerUI.Dialogs.UserControls
                 InitializeComponent();
 
                 this.KeepSessionIdleSessionTimeout = KeepSessionIdleSessionTimeout;
-                DataContext = this;
                 (KeepSessionIdleSessionTimeout as KeepSessionIdleSessionTimeoutCommand).CloseIdleSessionTimeoutDialog += IdleSessionTimeoutConfirmation_CloseIdleSessionTimeoutDialog;
 
                 InitializeDispatcherTimer();

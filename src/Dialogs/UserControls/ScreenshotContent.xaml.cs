@@ -56,7 +56,6 @@ namespace ViewerUI.Dialogs.UserControls
                 this.Image = Image;
                 this.CopyImageToClipboard = CopyImageToClipboard;
                 this.ScreenShotSaveAs = ScreenShotSaveAs;
-                DataContext = this;
                 
                 (CopyImageToClipboard as CopyImageToClipboardCommand).CopySuccess += Screenshot_CopySuccess;
                 (ScreenShotSaveAs as ScreenShotSaveAsCommand).SaveSuccess += Screenshot_SaveSuccess;
