@@ -210,24 +210,24 @@ namespace ViewerUI.ViewModels
         {
             try
             {
-                // Hours excludes whole days, so a span of exactly one day also counts as about to
+                // Whole days count as hours, so a key valid for a day or more is not about to
                 // expire.
-                if (KeyValidTillTimeSpan.Hours <= 0)
+                if ((int)KeyValidTillTimeSpan.TotalHours <= 0)
                 {
                     if (KeyValidTillTimeSpan.Minutes < 2) SessionExpiryTimerAboutToExpire?.Invoke();
                 }
 
                 string Result = "";
 
-                if (KeyValidTillTimeSpan.Hours > 0)
+                if ((int)KeyValidTillTimeSpan.TotalHours > 0)
                 {
-                    if (KeyValidTillTimeSpan.Hours > 1)
+                    if ((int)KeyValidTillTimeSpan.TotalHours > 1)
                     {
-                        Result = Result + String.Format(" {0:D2} hours", KeyValidTillTimeSpan.Hours);
+                        Result = Result + String.Format(" {0:D2} hours", (int)KeyValidTillTimeSpan.TotalHours);
                     }
                     else
                     {
-                        Result = Result + String.Format(" {0:D2} hour", KeyValidTillTimeSpan.Hours);
+                        Result = Result + String.Format(" {0:D2} hour", (int)KeyValidTillTimeSpan.TotalHours);
                     }
                 }
 

@@ -766,10 +766,6 @@ namespace ViewerUI.ViewModels
                         string SendElevateToAdminModeInProgressMsg = CommToRenderingEngineFormatter.FormSendEventProtocol(UIEventsToRenderingEngine.ElevateToAdminModeInProgress);
                         ChauffeurToRenderingEngine.SendMsgToRenderingEngine(SendElevateToAdminModeInProgressMsg);
 
-                        CloseAllIrrelevantDialogs();
-
-                        NotifyEnterAdminCredentialsResult?.Invoke(this, true);
-
                         // These handlers are detached before the credentials dialog is closed by
                         // CloseAllIrrelevantDialogs. That closing must not trigger
                         // EnterAdminCredentials_CloseDialog, which would navigate back to the
@@ -780,6 +776,10 @@ namespace ViewerUI.ViewModels
                             EnterAdminCredentials.EnterAdminCredentialsContent.HideStreamerView -= EnterAdminCredentialsContent_HideStreamerView;
                             EnterAdminCredentials.EnterAdminCredentialsContent.ShowStreamerView -= EnterAdminCredentialsContent_ShowStreamerView;
                         }
+
+                        CloseAllIrrelevantDialogs();
+
+                        NotifyEnterAdminCredentialsResult?.Invoke(this, true);
                         return;
                     }
                     else if (ResponseMessage.StartsWith(ProtocolDefinitions.CMD_SERVICE_MODE_VALIDATION_FAILURE))
@@ -1230,7 +1230,7 @@ namespace ViewerUI.ViewModels
                 if(SessionDetails.AutoLogonPublicKey != null)
                 {
                     // An existing credentials dialog is reused. The field always refers to the
-                    // dialog whose events are subscribed below.
+                    // dialog whose events are subscribed below, once, when it is made.
                     if (Application.Current.Windows.OfType<EnterAdminCredentials>().Any())
                     {
                         EnterAdminCredentials = Application.Current.Windows.OfType<EnterAdminCredentials>().First();
@@ -1243,11 +1243,11 @@ namespace ViewerUI.ViewModels
                             Owner = Application.Current.MainWindow
                         };
                         EnterAdminCredentials.Show();
-                    }
 
-                    EnterAdminCredentials.CloseDialog += EnterAdminCredentials_CloseDialog;
-                    EnterAdminCredentials.EnterAdminCredentialsContent.HideStreamerView += EnterAdminCredentialsContent_HideStreamerView;
-                    EnterAdminCredentials.EnterAdminCredentialsContent.ShowStreamerView += EnterAdminCredentialsContent_ShowStreamerView;
+                        EnterAdminCredentials.CloseDialog += EnterAdminCredentials_CloseDialog;
+                        EnterAdminCredentials.EnterAdminCredentialsContent.HideStreamerView += EnterAdminCredentialsContent_HideStreamerView;
+                        EnterAdminCredentials.EnterAdminCredentialsContent.ShowStreamerView += EnterAdminCredentialsContent_ShowStreamerView;
+                    }
                 }
                 else
                 {

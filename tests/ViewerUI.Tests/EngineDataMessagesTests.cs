@@ -48,6 +48,7 @@ namespace ViewerUI.Tests
             object AgentNamed(string Name) => new { DataKey = "UpdateAgentDetails", AgentDetails = JsonConvert.SerializeObject(new { c_name = Name }) };
 
             await Session.SendData(new { DataKey = "UpdateToolbarHandle", ToolbarHandle = "1A2B" });
+            await Session.SendData(new { DataKey = "UpdateToolbarHandle", ToolbarHandle = "9999" }, FromHandle: "0x9999");
             await Session.SendData(AgentNamed("Stranger"), FromHandle: "0x9999");
             Assert.Null(AgentDetails.AgentName);
 

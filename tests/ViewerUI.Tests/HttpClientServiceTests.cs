@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using ViewerUI.Models;
@@ -19,12 +20,25 @@ namespace ViewerUI.Tests
             return new HttpClientService(Session.SessionDetails, new ProxyServerDetails(WebServer, Session.Processor));
         }
 
+        /// <summary>
+        /// The UI thread while MainViewModel waits on a request's Result: nothing posted to it runs.
+        /// </summary>
+        private sealed class BlockedUiThread : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback Callback, object State) { }
+        }
+
         [Fact]
         public async Task SessionConfigIsPostedForTheSessionWithItsTokenAndTheAnswerReturned()
         {
             var Server = new RecordingHttpServer("{\"representation\":{}}");
 
-            string Response = await CreateClient(Server.Address).MakeHttpRequestForNonFileContentType(APIType.SessionConfig, null, null, ContentType.PlainText, HttpMethodType.Post);
+            var TestContext = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new BlockedUiThread());
+            Task<string> Request = CreateClient(Server.Address).MakeHttpRequestForNonFileContentType(APIType.SessionConfig, null, null, ContentType.PlainText, HttpMethodType.Post);
+            SynchronizationContext.SetSynchronizationContext(TestContext);
+            Assert.True(Request.Wait(10000));
+            string Response = Request.Result;
             await Server.Served;
 
             Assert.Equal("{\"representation\":{}}", Response);

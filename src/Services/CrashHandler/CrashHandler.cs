@@ -168,10 +168,10 @@ namespace ViewerUI.Services.CrashHandler
                 int ProcessId = System.Diagnostics.Process.GetCurrentProcess().Id;
                 if (ToolbarProxyHandle != IntPtr.Zero)
                 {
-                    // The sharing start time uses a fixed 24-hour, invariant-style pattern, e.g.
-                    // 2:05:09 PM on the 3rd of March becomes "...-03-03 14:05:09";
+                    // The sharing start time uses a fixed 24-hour pattern in the invariant culture,
+                    // e.g. 2:05:09 PM on the 3rd of March becomes "...-03-03 14:05:09";
                     // DateTime.MinValue is sent when SharingStartedTime was never set.
-                    string Response = CommToRenderingEngineFormatter.FormCrashDataProtocol(SharingStartedTime.ToString("yyyy-MM-dd HH:mm:ss"), ProcessId);
+                    string Response = CommToRenderingEngineFormatter.FormCrashDataProtocol(SharingStartedTime.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture), ProcessId);
 
                     string DataToBeSent = CommToRenderingEngineFormatter.FormSendDataProtocol(UIEventsToRenderingEngine.ViewerUICrash, Response);
 

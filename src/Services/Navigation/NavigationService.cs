@@ -45,9 +45,7 @@ namespace ViewerUI.Services.Navigation
             catch (Exception Ex)
             {
                 Logger.Fatal($"Fatal Error: {Ex.StackTrace}\nErrorMessage: {Ex.Message}");
-                // Returns true even on failure, so callers cannot tell whether navigation
-                // happened.
-                return true;
+                return false;
             }
         }
     }

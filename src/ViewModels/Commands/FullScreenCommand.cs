@@ -31,8 +31,9 @@ namespace ViewerUI.ViewModels.Commands
         private double LeftBeforeFullScreen { get; set; }
         private double TopBeforeFullScreen { get; set; }
         /// <summary>
-        /// This is set only on entering full screen. EnsureFullScreen compares it with the current
-        /// scale to detect DPI changes made while full screen.
+        /// This is set on entering full screen and after EnsureFullScreen rescales the saved
+        /// position. EnsureFullScreen compares it with the current scale to detect DPI changes made
+        /// while full screen.
         /// </summary>
         private double ScalingFactorBeforeFullScreen { get; set; }
         private WindowState WindowStateBeforeFullScreen { get; set; }
@@ -127,12 +128,16 @@ namespace ViewerUI.ViewModels.Commands
             //This is inorder to determine if the current scaling factor is different from what it was before ensuring full screen or not.
             //This helps us in restoring back to the previous size before Entering FullScreen (ExitFullscreenMode).
             double CurrentScalingFactor = CalculateScalingFactor();
-            //Save the users state in order to restore back when he clicks on restore down from full screen 
-            HeightBeforeFullScreen = MainWindow.Height;
-            WidthBeforeFullScreen = MainWindow.Width;
-            LeftBeforeFullScreen = MainWindow.Left;
-            TopBeforeFullScreen = MainWindow.Top;
-            WindowStateBeforeFullScreen = MainWindow.WindowState;
+            //Save the users state in order to restore back when he clicks on restore down from full screen.
+            //Already in full screen, the state saved on entering it is the user's and is kept.
+            if (!ViewerUIStates.FullScreenModeActive)
+            {
+                HeightBeforeFullScreen = MainWindow.Height;
+                WidthBeforeFullScreen = MainWindow.Width;
+                LeftBeforeFullScreen = MainWindow.Left;
+                TopBeforeFullScreen = MainWindow.Top;
+                WindowStateBeforeFullScreen = MainWindow.WindowState;
+            }
 
             //Opt for WindowStyle.None,since this is the optimistic approach 
             MainWindow.WindowStyle = WindowStyle.None;
@@ -151,6 +156,8 @@ namespace ViewerUI.ViewModels.Commands
                 // example, Left 400 at 1.25 becomes 480 at 1.5.
                 LeftBeforeFullScreen = LeftBeforeFullScreen * (CurrentScalingFactor / ScalingFactorBeforeFullScreen);
                 TopBeforeFullScreen = TopBeforeFullScreen * (CurrentScalingFactor / ScalingFactorBeforeFullScreen);
+                // The kept position is now in the current scale, so a later change rescales it once.
+                ScalingFactorBeforeFullScreen = CurrentScalingFactor;
             }
             // Bounds are physical pixels, so each one is divided by the primary scale to get WPF
             // units for the window.

@@ -59,10 +59,10 @@ namespace ViewerUI.ViewModels.Commands
 
                     // Owner is set so the dialog stays with the main window.
                     LeaveFeedback.Show();
-                }//else
 
-                //Subscribe to the event
-                LeaveFeedback.FeedbackSentSuccessfully += LeaveFeedback_FeedbackSentSuccessfully;
+                    //Subscribe to the event, once for each dialog
+                    LeaveFeedback.FeedbackSentSuccessfully += LeaveFeedback_FeedbackSentSuccessfully;
+                }//else
             }//try
             catch (Exception ex)
             {
@@ -75,7 +75,7 @@ namespace ViewerUI.ViewModels.Commands
         #region "Event Handlers"
 
         /// <summary>
-        /// Unsubscribes first so that each Execute subscription fires only once.
+        /// Unsubscribes first so that each dialog's subscription fires only once.
         /// </summary>
         private void LeaveFeedback_FeedbackSentSuccessfully()
         {

@@ -153,9 +153,10 @@ namespace ViewerUI.ViewModels.Commands
         {
             try
             {
-                // The handler is removed once the user confirms, so each confirmation sends at
-                // most one power command.
-                AreYouSure.AreYouSureUserConfirmedYes -= AreYouSure_AreYouSureUserConfirmedYes;
+                // The handler is removed from the confirmed dialog once the user confirms, so each
+                // confirmation sends at most one power command. Another option's dialog may have
+                // been opened since, so the sender is used rather than the field.
+                ((AreYouSure)sender).AreYouSureUserConfirmedYes -= AreYouSure_AreYouSureUserConfirmedYes;
                 SendPowerOptionsCommand(AreYouSureDialogType);
             }
             catch (Exception Ex)

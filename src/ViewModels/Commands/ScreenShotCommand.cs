@@ -157,18 +157,19 @@ namespace ViewerUI.ViewModels.Commands
                     height = (int)d4;
                 }// Mismatch Check Ends
                 
-                // A zero or negative width or height throws here, and the catch then returns an
-                // empty bitmap.
+                // A zero or negative width or height throws here, and the catch then returns a
+                // blank one-pixel bitmap.
                 Bitmap bmpScreenshot = new Bitmap(width, height);
-                Graphics g = Graphics.FromImage(bmpScreenshot);
+                using Graphics g = Graphics.FromImage(bmpScreenshot);
                 g.CopyFromScreen(p, new System.Drawing.Point(0, 0),new Size(width, height));
                 return bmpScreenshot;
             }
             catch (Exception e)
             {
                 Logger.Fatal("Fatal Error: " + e.StackTrace +"\nErrorMessage: " + e.Message);
-                // Callers always get a bitmap back, never null, even when the capture fails.
-                return new Bitmap(0,0);
+                // Callers always get a bitmap back, never null, even when the capture fails. A
+                // bitmap needs at least one pixel each way.
+                return new Bitmap(1,1);
             }
         }
 

@@ -41,7 +41,7 @@ namespace ViewerUI.ViewModels.Commands
                 // A parameter that is not a Bitmap becomes null, and the Save call below then
                 // throws into the catch, which reports failure.
                 System.Drawing.Bitmap image = parameter as System.Drawing.Bitmap;
-                SaveFileDialog saveFileDialog = new SaveFileDialog();
+                using SaveFileDialog saveFileDialog = new SaveFileDialog();
                 saveFileDialog.Filter = "JPEG Image|*.jpg|PNG Image|*.png";
                 // The timestamp uses dashes instead of colons, because colons are not allowed in
                 // Windows file names.

@@ -79,9 +79,12 @@ namespace ViewerUI.ViewModels.Helpers
                 // none, an exception goes to the crash handler.
                 RenderingEngineProcess.WaitForInputIdle();
                 // Polls every 5 ms with no timeout, so this blocks until the engine shows a main
-                // window.
+                // window. An engine that exits first never will, and goes to the crash handler
+                // like a failed wait above.
                 while (RenderingEngineProcess.MainWindowHandle == IntPtr.Zero)
                 {
+                    if (RenderingEngineProcess.HasExited)
+                        throw new InvalidOperationException("RE process exited before showing its main window");
                     System.Threading.Thread.Yield();
                     System.Threading.Thread.Sleep(5);
                 }

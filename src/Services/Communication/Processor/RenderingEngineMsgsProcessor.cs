@@ -326,11 +326,12 @@ namespace ViewerUI.Services.Communication.Processor
                 // Such a message therefore goes to the catch.
                 string DataKey = ParsedMessage["DataKey"].ToObject<string>();
 
-                // These two keys are handled before any handle check because they are what set or
-                // replace the handle the check compares against. Until "UpdateToolbarHandle"
+                // These two keys are handled before the general handle check because they are what
+                // set or replace the handle the check compares against. Until "UpdateToolbarHandle"
                 // arrives, ToolbarProxyHandle is IntPtr.Zero, so every later branch only accepts
-                // messages whose sender handle is also zero.
-                if ("UpdateToolbarHandle".Equals(DataKey))
+                // messages whose sender handle is also zero. Once a toolbar handle is known, only
+                // that toolbar may replace it.
+                if ("UpdateToolbarHandle".Equals(DataKey) && (ToolbarProxyHandle == IntPtr.Zero || ValidateReceivedMessageHandle(MessageFromHandle)))
                 {
                     // extracting toolbar handle on rendering engine initiation
                     string ToolbarHandle = ParsedMessage["ToolbarHandle"].ToObject<string>();
