@@ -41,9 +41,10 @@ namespace ViewerUI.Dialogs
                 AdjustWindowSize();
 
                 PositionWindow(this, EventArgs.Empty);
-                // The notification follows the main window when it moves. The handler is never
-                // removed, so it still runs after this notification closes.
-                Application.Current.MainWindow.LocationChanged += PositionWindow;
+                // The notification follows the main window when it moves, until it closes.
+                Window MainWindow = Application.Current.MainWindow;
+                MainWindow.LocationChanged += PositionWindow;
+                Closed += (Sender, Args) => MainWindow.LocationChanged -= PositionWindow;
 
                 // ShowActivated false keeps the notification from taking focus. Toggling Topmost
                 // on and off brings it to the front once without pinning it above other windows.

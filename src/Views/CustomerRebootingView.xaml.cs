@@ -87,7 +87,7 @@ namespace ViewerUI.Views {
                     CustomerRebootingViewModel.RenderingEngineMsgsProcessor.UnsubscribeAllEvents += RenderingEngineMsgsProcessor_UnsubscribeAllEvents;
                 }
                 // The countdown starts on every Loaded, so a view that is unloaded and loaded
-                // again creates a second timer and restarts at three minutes.
+                // again replaces its timer and restarts at three minutes.
                 InitializeDispatcherTimer();
             }
             catch (Exception ex) {
@@ -193,6 +193,8 @@ namespace ViewerUI.Views {
                 // Set the timer duration to 3 minutes
                 TimeRemaining = TimeSpan.FromMinutes(3);
                 UpdateTimerDisplay();
+                // A timer from an earlier Loaded is stopped, so only one counts down.
+                DispatcherTimer?.Stop();
                 DispatcherTimer = new DispatcherTimer();
                 DispatcherTimer.Interval = TimeSpan.FromSeconds(1);
                 DispatcherTimer.Tick += DispatcherTimer_Tick;

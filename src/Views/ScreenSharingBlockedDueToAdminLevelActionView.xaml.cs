@@ -27,6 +27,8 @@ namespace ViewerUI.Views
                 // The view model and countdown are set up on Loaded, because the DataContext is
                 // read from the tree there rather than at construction.
                 this.Loaded += this.ScreenSharingBlockedDueToAdminLevelActionView_Loaded;
+                // A view taken off the screen stops counting; Loaded starts the countdown again.
+                this.Unloaded += (Sender, Args) => this.DispatcherTimer?.Stop();
             }
             catch (Exception ex)
             {
@@ -59,6 +61,8 @@ namespace ViewerUI.Views
                 this.TimeRemaining = TimeSpan.FromMinutes(3);
                 this.UpdateTimerDisplay();
 
+                // A timer from an earlier Loaded is stopped, so only one counts down.
+                this.DispatcherTimer?.Stop();
                 this.DispatcherTimer = new DispatcherTimer();
                 this.DispatcherTimer.Interval = TimeSpan.FromSeconds(1);
                 this.DispatcherTimer.Tick += this.DispatcherTimer_Tick;

@@ -309,6 +309,8 @@ namespace ViewerUI.Views
                 newRenderingEngine.SetBinding(ContentControl.ContentProperty, new Binding("HostedWindow"));
                 Grid.SetColumn(newRenderingEngine, 1);
                 StreamerViewerUserControlGrid.Children.Add(newRenderingEngine);
+                // The field follows the host shown now, so the next removal takes this one.
+                RenderingEngine = newRenderingEngine;
             }
             catch (Exception exception)
             {
@@ -699,11 +701,16 @@ namespace ViewerUI.Views
                 var SubMenuWithExpansionCount = CountVisibleToolsMenuItems();
                 FilterAndExpandToolsMenuItems(SearchText, ref SubMenuWithExpansionCount);
                 // Zero means no visible group matched. The padding row is then swapped for the "no
-                // matching tools" row.
+                // matching tools" row, and back again once a group matches.
                 if (SubMenuWithExpansionCount == 0)
                 {
                     EmptySearch.Visibility = Visibility.Visible;
                     PaddingSpace.Visibility = Visibility.Collapsed;
+                }
+                else
+                {
+                    EmptySearch.Visibility = Visibility.Collapsed;
+                    PaddingSpace.Visibility = Visibility.Visible;
                 }
                 // Sibling auto-hide is turned back on after filtering, so ordinary hovering closes
                 // other groups again.

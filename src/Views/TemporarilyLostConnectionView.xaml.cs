@@ -30,6 +30,8 @@ namespace ViewerUI.Views
                 InitializeComponent();
 
                 Loaded += TemporarilyLostConnectionView_Loaded;
+                // A view taken off the screen stops counting; Loaded starts the countdown again.
+                Unloaded += (Sender, Args) => DispatcherTimer?.Stop();
             }
             catch (Exception e)
             {
@@ -64,6 +66,8 @@ namespace ViewerUI.Views
                 TimeRemaining = TimeSpan.FromMinutes(3);
                 UpdateTimerDisplay();
 
+                // A timer from an earlier Loaded is stopped, so only one counts down.
+                DispatcherTimer?.Stop();
                 DispatcherTimer = new DispatcherTimer();
                 DispatcherTimer.Interval = TimeSpan.FromSeconds(1);
                 DispatcherTimer.Tick += DispatcherTimer_Tick;

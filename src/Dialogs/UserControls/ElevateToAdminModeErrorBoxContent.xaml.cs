@@ -67,6 +67,8 @@ namespace ViewerUI.Dialogs.UserControls
         {
             try
             {
+                // Kept as well, so a Loaded that comes later shows this message.
+                this.Message = Message;
                 MessageBox.Text = Message;
             }
             catch (Exception ex)

@@ -93,6 +93,7 @@ namespace ViewerUI.Dialogs.UserControls
             {
                 UserNamePlaceholder.Text = string.Empty;
                 UserNameBox.IsInvalidValue = false;
+                IsCredentialsProvidedFromCredentialManager = false;
                 // Typing by hand closes the saved-credentials popup. The field's placeholder text
                 // is cleared rather than hidden.
                 ChooseCredentialsPopup.IsOpen = false;
@@ -109,6 +110,7 @@ namespace ViewerUI.Dialogs.UserControls
             {
                 PasswordPlaceholder.Text = string.Empty;
                 PasswordBox.IsInvalidValue = false;
+                IsCredentialsProvidedFromCredentialManager = false;
                 ChooseCredentialsPopup.IsOpen = false;
             }
             catch (Exception ex)
@@ -188,8 +190,8 @@ namespace ViewerUI.Dialogs.UserControls
                             (ApplyCredentials as ApplyCredentialsCommand).SaveCredentialsToCredentialManager();
                         }
                     }
-                    // Closing also unsubscribes the command events. The MainViewModel result
-                    // handler stays attached, so later results still reach this instance.
+                    // Closing also unsubscribes the command events and this result handler, so
+                    // later results do not reach this instance.
                     CloseDailog();
                 }
                 else
@@ -235,8 +237,10 @@ namespace ViewerUI.Dialogs.UserControls
                         ChooseCredentialsPopup.IsOpen = false;
                         (ApplyCredentials as ApplyCredentialsCommand).SendEncryptedCredentialsToAgent(CredentialDetails["domain_name"].ToObject<string>(), CredentialDetails["user_name"].ToObject<string>(), CredentialDetails["password"].ToObject<string>(), ViewerPublicKey);
                         // Set after sending so that a successful result does not save these
-                        // credentials to the credential manager a second time.
+                        // credentials to the credential manager a second time. Typing in either
+                        // box clears it.
                         IsCredentialsProvidedFromCredentialManager = true;
+                        PickedCredentialDetails = CredentialDetails;
                     }
                     else
                     {
@@ -438,12 +442,18 @@ namespace ViewerUI.Dialogs.UserControls
                     return;
                 }
                 ErrorBox.Visibility = Visibility.Collapsed;
+                // The password box holds only the mask of a picked credential, so that credential
+                // is sent again as stored.
+                if (IsCredentialsProvidedFromCredentialManager)
+                {
+                    (ApplyCredentials as ApplyCredentialsCommand).SendEncryptedCredentialsToAgent(PickedCredentialDetails["domain_name"].ToObject<string>(), PickedCredentialDetails["user_name"].ToObject<string>(), PickedCredentialDetails["password"].ToObject<string>(), ViewerPublicKey);
+                    return;
+                }
                 (ApplyCredentials as ApplyCredentialsCommand).SetCredentialNameAndPassword(UserNameBox.ActualText, PasswordBox.ActualText);
                 // The name and password must be set on the command before Execute, which reads
                 // them.
                 ApplyCredentials.Execute(this);
-                // Reset so a successful result triggers saving when the checkbox is ticked, even
-                // if a stored credential was picked earlier.
+                // Reset so a successful result triggers saving when the checkbox is ticked.
                 IsCredentialsProvidedFromCredentialManager = false;
             }
             catch (Exception ex)
@@ -465,8 +475,8 @@ namespace ViewerUI.Dialogs.UserControls
         }
 
         /// <summary>
-        /// Detaches from the three commands before raising CloseDialog, so those commands no longer
-        /// call back into this closed control.
+        /// Detaches from the three commands and the result event before raising CloseDialog, so
+        /// they no longer call back into this closed control.
         /// </summary>
         private void CloseDailog()
         {
@@ -475,6 +485,7 @@ namespace ViewerUI.Dialogs.UserControls
                 (ChooseFromCredentialManager as ChooseCredentialsFromCredentialManagerCommand).ParseCredentialDetails -= ChooseFromCredentialManager_ParseCredentialDetails;
                 (ApplyCredentials as ApplyCredentialsCommand).ApplyingCredentials -= ApplyCredentials_ApplyingCredentials;
                 (PromptAtCustomerEnd as PromptAtCustomerEndCommand).CloseDialog -= PromptAtCustomerEnd_CloseDialog;
+                (Application.Current.MainWindow.DataContext as MainViewModel).NotifyEnterAdminCredentialsResult -= MainViewModel_NotifyEnterAdminCredentialsResult;
                 this.CloseDialog?.Invoke();
             }
             catch (Exception ex)
@@ -690,5 +701,7 @@ namespace ViewerUI.Dialogs.UserControls
 
         //Indicates if the elevate credentials for agent are provided from credentials in credential manager
         private bool IsCredentialsProvidedFromCredentialManager { get; set; }
+        //The credential picked from the credential manager, which Apply sends again while it is shown
+        private JObject PickedCredentialDetails { get; set; }
     }
 }

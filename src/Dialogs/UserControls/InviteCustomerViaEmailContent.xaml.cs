@@ -38,6 +38,7 @@ namespace ViewerUI.Dialogs.UserControls
                 (InviteCustomerViaEmailSendInvite as InviteCustomerViaEmailSendInviteCommand).CustomerInviteInitiated += InviteCustomerViaEmailSendInvite_CustomerInviteInitiated;
                 (InviteCustomerViaEmailSendInvite as InviteCustomerViaEmailSendInviteCommand).InvalidEmail += InviteCustomerViaEmailSendInvite_InvalidEmail;
                 EmailBox.KeyUp += EmailBox_KeyUp;
+                EmailBox.TextBoxFocused += EmailBox_TextBoxFocused;
             }
             catch (Exception ex)
             {
@@ -56,9 +57,7 @@ namespace ViewerUI.Dialogs.UserControls
                 (InviteCustomerViaEmailSendInvite as InviteCustomerViaEmailSendInviteCommand).CustomerInviteInitiated -= InviteCustomerViaEmailSendInvite_CustomerInviteInitiated;
                 (InviteCustomerViaEmailSendInvite as InviteCustomerViaEmailSendInviteCommand).InvalidEmail -= InviteCustomerViaEmailSendInvite_InvalidEmail;
                 EmailBox.KeyUp -= EmailBox_KeyUp;
-                // TextBoxFocused is hooked only here, after the invite has started, not in the
-                // constructor.
-                EmailBox.TextBoxFocused += EmailBox_TextBoxFocused;
+                EmailBox.TextBoxFocused -= EmailBox_TextBoxFocused;
                 CloseDialog?.Invoke();
             }
             catch (Exception ex)

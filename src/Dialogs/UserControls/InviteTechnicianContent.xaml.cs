@@ -127,9 +127,11 @@ namespace ViewerUI.Dialogs.UserControls
             {
                 SendEmailInvite.Content = Application.Current.Resources["Invite"].ToString();
                 if (EmailNotificationMessageBox.Text == Application.Current.Resources["TechnicianInviteFailed"].ToString()) { EmailNotificationMessageBox.Visibility = Visibility.Hidden; }
-                // Return sends only when Send is enabled and the box is not blank.
+                // Return sends only when Send is enabled and the box is not blank. Send is then
+                // disabled, as on a click, until the invite is initiated or fails.
                 if (e.Key == Key.Return && SendEmailInvite.IsEnabled && !string.IsNullOrWhiteSpace(EmailBox.ActualText))
                 {
+                    SendEmailInvite.IsEnabled = false;
                     InviteTechnicianSendInvite.Execute(EmailBox.ActualText);
                 }
                 else if (e.Key == Key.Return && string.IsNullOrWhiteSpace(EmailBox.ActualText))

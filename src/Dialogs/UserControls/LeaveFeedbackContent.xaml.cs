@@ -147,9 +147,9 @@ namespace ViewerUI.Dialogs.UserControls
                 {
                     try
                     {
-                        // If the box was never clicked, this still holds the placeholder text and
-                        // that is what gets sent.
-                        FeedbackComment = FeedbackField.Text;
+                        // If the box was never clicked, this still holds the placeholder text, and
+                        // an empty comment is sent instead.
+                        FeedbackComment = FeedbackField.Text.Equals(Application.Current.Resources["FeedbackBoxPlaceholder"].ToString()) ? string.Empty : FeedbackField.Text;
                     }
                     catch(Exception ex)
                     {

@@ -9,7 +9,7 @@ namespace ViewerUI.Views.Converters
     public class VerticalOffsetConvertor : IValueConverter
     {
         /// <summary>
-        /// Halves the value and subtracts 20, so 300 gives 110; a non-double value throws on the
+        /// Halves the value and subtracts 20, so 300 gives 130; a non-double value throws on the
         /// unbox, is logged, and gives 0.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
@@ -30,8 +30,8 @@ namespace ViewerUI.Views.Converters
 
             try
             { 
-                // Inverse of Convert: 110 gives (110 * 2) + 20 = 240.
-                return (System.Convert.ToDouble(value) * 2) + 20;
+                // Inverse of Convert: 130 gives (130 + 20) * 2 = 300.
+                return (System.Convert.ToDouble(value) + 20) * 2;
             }
             catch (Exception e)
             {
