@@ -289,13 +289,17 @@ namespace ViewerUI.Models.AgentDetails
                     // Model reads "product, manufacturer" when both are present, otherwise
                     // whichever one is non-empty. For example, "Latitude 5420, Dell Inc." The same
                     // rule is repeated in the ManufacturerProductName setter.
-                    if (_ManufacturerProductName?.Length > 0)
+                    if (_ManufacturerProductName?.Length > 0 && _ManufacturerName?.Length > 0)
                     {
                         Model = _ManufacturerProductName + ", " + _ManufacturerName;
                     }
                     else if(_ManufacturerName?.Length > 0)
                     {
                         Model = _ManufacturerName;
+                    }
+                    else if (_ManufacturerProductName?.Length > 0)
+                    {
+                        Model = _ManufacturerProductName;
                     }
                     OnPropertyChanged("ManufacturerName");
                 }
@@ -311,13 +315,17 @@ namespace ViewerUI.Models.AgentDetails
                 if (_ManufacturerProductName != value)
                 {
                     _ManufacturerProductName = value;
-                    if(_ManufacturerName?.Length > 0)
+                    if(_ManufacturerName?.Length > 0 && _ManufacturerProductName?.Length > 0)
                     {
                         Model = _ManufacturerProductName + ", " + _ManufacturerName;
                     }
                     else if (_ManufacturerProductName?.Length > 0)
                     {
                         Model = _ManufacturerProductName;
+                    }
+                    else if (_ManufacturerName?.Length > 0)
+                    {
+                        Model = _ManufacturerName;
                     }
                     OnPropertyChanged("ManufacturerProductName");
                 }

@@ -43,6 +43,8 @@ namespace ViewerUI.Models.Communication
                 // cbData is a byte count, and the received bytes are decoded as UTF-16.
                 var buff = new byte[dataStruct.cbData];
                 Marshal.Copy(dataStruct.lpData, buff, 0, dataStruct.cbData);
+                // The text is copied; the sender's memory is not kept, so Dispose never frees it.
+                dataStruct.lpData = IntPtr.Zero;
                 var msg = Encoding.Unicode.GetString(buff);
                 if (!string.IsNullOrEmpty(msg))
                 {

@@ -15,6 +15,8 @@ namespace ViewerUI.Models.FeatureDetails
         private RenderingEngineMsgsProcessor RenderingEngineMsgsProcessor { get; set; }
         private LicenseDetails.LicenseManager LicenseManager { get; set; }
         private bool _CanIShowThisFeature;
+        // False once the agent is known not to support the feature; the licence cannot show it then.
+        private bool IsSupportedByAgent { get; set; } = true;
         public bool CanIShowThisFeature { get => _CanIShowThisFeature; 
                                           set 
                                           {
@@ -78,14 +80,14 @@ namespace ViewerUI.Models.FeatureDetails
         }
 
         /// <summary>
-        /// Hides the feature but a later licence update can show it again, because the licence
-        /// handler sets the value without checking this.
+        /// Hides the feature, and a later licence update cannot show it again.
         /// </summary>
         private void RenderingEngineMsgsProcessor_BlackenScreenNotSupported()
         {
             try
             {
                 Logger.Info("BlackenScreen Not Supported", "RenderingEngineMsgsProcessor_BlackenScreenNotSupported");
+                IsSupportedByAgent = false;
                 CanIShowThisFeature = false;
             }
             catch (Exception ex)
@@ -98,6 +100,7 @@ namespace ViewerUI.Models.FeatureDetails
         {
             try
             {
+                IsSupportedByAgent = false;
                 CanIShowThisFeature = false;
             }
             catch (Exception ex)
@@ -124,14 +127,13 @@ namespace ViewerUI.Models.FeatureDetails
             }
         }
         /// <summary>
-        /// Takes the licence value as is; it can undo an earlier Linux or not-supported hide if it
-        /// arrives later.
+        /// Takes the licence value unless a Linux or not-supported hide came earlier.
         /// </summary>
         private void LicenseManager_UpdateCanIShowBlackenScreen(object sender, bool CanIShowThisFeature)
         {
             try
             {
-                this.CanIShowThisFeature = CanIShowThisFeature;
+                this.CanIShowThisFeature = CanIShowThisFeature && IsSupportedByAgent;
             }
             catch (Exception ex)
             {

@@ -17,6 +17,8 @@ namespace ViewerUI.Models.FeatureDetails
         private LicenseManager LicenseManager { get; set; }
 
         private bool _CanIShowThisFeature;
+        // False once the agent is known not to support the feature; the licence cannot show it then.
+        private bool IsSupportedByAgent { get; set; } = true;
 
         public bool CanIShowThisFeature
         {
@@ -68,12 +70,13 @@ namespace ViewerUI.Models.FeatureDetails
             }
         }
         /// <summary>
-        /// Only hides the option; a later licence update with true would show it again.
+        /// Hides the option, and a later licence update with true cannot show it again.
         /// </summary>
         private void RenderingEngineMsgsProcessor_DisableRemoteInputNotSupported()
         {
             try
             {
+                IsSupportedByAgent = false;
                 CanIShowThisFeature = false;
             }
             catch (Exception e)
@@ -106,7 +109,7 @@ namespace ViewerUI.Models.FeatureDetails
         {
             try
             {
-                this.CanIShowThisFeature = CanIShowThisFeature;
+                this.CanIShowThisFeature = CanIShowThisFeature && IsSupportedByAgent;
             }
             catch (Exception e)
             {

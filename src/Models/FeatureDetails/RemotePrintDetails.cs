@@ -16,6 +16,8 @@ namespace ViewerUI.Models.FeatureDetails
         private LicenseManager LicenseManager { get; set; }
 
         private bool _CanIShowThisFeature;
+        // False once the agent is known not to support the feature; the licence cannot show it then.
+        private bool IsSupportedByAgent { get; set; } = true;
 
         public bool CanIShowThisFeature
         {
@@ -54,6 +56,7 @@ namespace ViewerUI.Models.FeatureDetails
         {
             try
             {
+                IsSupportedByAgent = false;
                 CanIShowThisFeature = false;
             }
             catch (Exception e)
@@ -66,6 +69,7 @@ namespace ViewerUI.Models.FeatureDetails
         {
             try
             {
+                IsSupportedByAgent = false;
                 CanIShowThisFeature = false;
             }
             catch (Exception e)
@@ -97,7 +101,7 @@ namespace ViewerUI.Models.FeatureDetails
         {
             try
             {
-                this.CanIShowThisFeature = CanIShowThisFeature;
+                this.CanIShowThisFeature = CanIShowThisFeature && IsSupportedByAgent;
             }
             catch (Exception e)
             {

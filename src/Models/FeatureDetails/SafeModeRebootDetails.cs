@@ -19,6 +19,8 @@ namespace ViewerUI.Models.FeatureDetails
         #region Properties
 
         private bool _CanIShowThisFeature;
+        // False once the agent is known not to support the feature; the licence cannot show it then.
+        private bool IsSupportedByAgent { get; set; } = true;
         private Models.LicenseDetails.LicenseManager LicenseManager { get; set; }
         private RenderingEngineMsgsProcessor RenderingEngineMsgsProcessor { get; set; }
         public bool CanIShowThisFeature
@@ -76,6 +78,7 @@ namespace ViewerUI.Models.FeatureDetails
             try
             {
                 //Safe Mode action is not applicable to MAC
+                IsSupportedByAgent = false;
                 CanIShowThisFeature = false;
             }
             catch (Exception ex)
@@ -90,6 +93,7 @@ namespace ViewerUI.Models.FeatureDetails
             try
             {
                 //Safe Mode action is not applicable to Linux
+                IsSupportedByAgent = false;
                 CanIShowThisFeature = false;
             }
             catch (Exception ex)
@@ -121,9 +125,9 @@ namespace ViewerUI.Models.FeatureDetails
         {
             try
             {
-                // A licence update of true that arrives after a Mac or Linux agent connected shows
-                // the option again, because this value overwrites the flag.
-                this.CanIShowThisFeature = CanIShowThisFeature;
+                // A licence update of true that arrives after a Mac or Linux agent connected
+                // leaves the option hidden.
+                this.CanIShowThisFeature = CanIShowThisFeature && IsSupportedByAgent;
             }
             catch (Exception ex)
             {

@@ -25,8 +25,8 @@ namespace ViewerUI.Models.FeatureDetails
             {
                 this.LicenseManager = LicenseManager;
                 this.RenderingEngineMsgsProcessor = RenderingEngineMsgsProcessor;
-                // Mac and Linux agents force the flag off. A later licence update can switch it
-                // back on, because the handlers do not remember the OS.
+                // Mac and Linux agents force the flag off, and a later licence update cannot
+                // switch it back on.
                 this.RenderingEngineMsgsProcessor.MacAgentConnected += RenderingEngineMsgsProcessor_MacAgentConnected;
                 this.RenderingEngineMsgsProcessor.LinuxAgentConnected += RenderingEngineMsgsProcessor_LinuxAgentConnected;
                 // The processor's UnsubscribeAllEvents is the only teardown hook. Without it the
@@ -50,6 +50,7 @@ namespace ViewerUI.Models.FeatureDetails
         {
             try
             {
+                IsSupportedByAgent = false;
                 CanIShowThisFeature = false;
             }
             catch (Exception Ex)
@@ -65,6 +66,7 @@ namespace ViewerUI.Models.FeatureDetails
         {
             try
             {
+                IsSupportedByAgent = false;
                 CanIShowThisFeature = false;
             }
             catch (Exception Ex)
@@ -98,15 +100,14 @@ namespace ViewerUI.Models.FeatureDetails
 
         #region LicenseManager Event Handlers
         /// <summary>
-        /// Copies the licence decision straight through. It does not check whether a Mac or Linux
-        /// agent turned the flag off earlier.
+        /// Copies the licence decision unless a Mac or Linux agent turned the flag off earlier.
         /// </summary>
         private void LicenseManager_UpdateCanIShowSendCtrlAltDelete(object sender,
                                                                     bool CanIShowThisFeature)
         {
             try
             {
-                this.CanIShowThisFeature = CanIShowThisFeature;
+                this.CanIShowThisFeature = CanIShowThisFeature && IsSupportedByAgent;
             }
             catch (Exception Ex)
             {
@@ -120,6 +121,8 @@ namespace ViewerUI.Models.FeatureDetails
         private LicenseDetails.LicenseManager LicenseManager { get; set; }
 
         private bool _CanIShowThisFeature;
+        // False once the agent is known not to support the feature; the licence cannot show it then.
+        private bool IsSupportedByAgent { get; set; } = true;
         public bool CanIShowThisFeature
         {
             get
