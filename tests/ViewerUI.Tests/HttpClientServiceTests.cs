@@ -38,7 +38,7 @@ namespace ViewerUI.Tests
             Task<string> Request = CreateClient(Server.Address).MakeHttpRequestForNonFileContentType(APIType.SessionConfig, null, null, ContentType.PlainText, HttpMethodType.Post);
             SynchronizationContext.SetSynchronizationContext(TestContext);
             Assert.True(Request.Wait(10000));
-            string Response = Request.Result;
+            string Response = await Request;
             await Server.Served;
 
             Assert.Equal("{\"representation\":{}}", Response);
