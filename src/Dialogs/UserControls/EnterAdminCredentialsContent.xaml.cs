@@ -453,8 +453,6 @@ namespace ViewerUI.Dialogs.UserControls
                 // The name and password must be set on the command before Execute, which reads
                 // them.
                 ApplyCredentials.Execute(this);
-                // Reset so a successful result triggers saving when the checkbox is ticked.
-                IsCredentialsProvidedFromCredentialManager = false;
             }
             catch (Exception ex)
             {

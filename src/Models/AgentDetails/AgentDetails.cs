@@ -286,21 +286,7 @@ namespace ViewerUI.Models.AgentDetails
                 if (_ManufacturerName != value)
                 {
                     _ManufacturerName = value;
-                    // Model reads "product, manufacturer" when both are present, otherwise
-                    // whichever one is non-empty. For example, "Latitude 5420, Dell Inc." The same
-                    // rule is repeated in the ManufacturerProductName setter.
-                    if (_ManufacturerProductName?.Length > 0 && _ManufacturerName?.Length > 0)
-                    {
-                        Model = _ManufacturerProductName + ", " + _ManufacturerName;
-                    }
-                    else if(_ManufacturerName?.Length > 0)
-                    {
-                        Model = _ManufacturerName;
-                    }
-                    else if (_ManufacturerProductName?.Length > 0)
-                    {
-                        Model = _ManufacturerProductName;
-                    }
+                    UpdateModel();
                     OnPropertyChanged("ManufacturerName");
                 }
             }
@@ -315,20 +301,29 @@ namespace ViewerUI.Models.AgentDetails
                 if (_ManufacturerProductName != value)
                 {
                     _ManufacturerProductName = value;
-                    if(_ManufacturerName?.Length > 0 && _ManufacturerProductName?.Length > 0)
-                    {
-                        Model = _ManufacturerProductName + ", " + _ManufacturerName;
-                    }
-                    else if (_ManufacturerProductName?.Length > 0)
-                    {
-                        Model = _ManufacturerProductName;
-                    }
-                    else if (_ManufacturerName?.Length > 0)
-                    {
-                        Model = _ManufacturerName;
-                    }
+                    UpdateModel();
                     OnPropertyChanged("ManufacturerProductName");
                 }
+            }
+        }
+
+        /// <summary>
+        /// Model reads "product, manufacturer" when both are present, otherwise whichever one is
+        /// non-empty. For example, "Latitude 5420, Dell Inc." When both are empty it keeps its value.
+        /// </summary>
+        private void UpdateModel()
+        {
+            if (_ManufacturerProductName?.Length > 0 && _ManufacturerName?.Length > 0)
+            {
+                Model = _ManufacturerProductName + ", " + _ManufacturerName;
+            }
+            else if (_ManufacturerName?.Length > 0)
+            {
+                Model = _ManufacturerName;
+            }
+            else if (_ManufacturerProductName?.Length > 0)
+            {
+                Model = _ManufacturerProductName;
             }
         }
 
