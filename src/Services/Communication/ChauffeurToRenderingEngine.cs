@@ -89,14 +89,14 @@ namespace ViewerUI.Services.Communication
                                 out IntPtr out_result
                             );
                         }
-                        else { Logger.Error("ToolbarProxyHandle not avialable"); }
+                        else { Logger.Error("ToolbarProxyHandle not available"); }
 
                         // msRet is also 0 when the handle is missing, so that case logs a second
                         // error. GetLastError then reports whatever unrelated code was last set.
                         if (msRet == 0)
                         {
                             int Error = NativeMethods.GetLastError();
-                            Logger.Error($"Could send {Message} to Rendering Engine. Reason: {Error}");
+                            Logger.Error($"Could not send {Message} to Rendering Engine. Reason: {Error}");
                         }
                     }
                 }

@@ -48,7 +48,7 @@ namespace ViewerUI.Services.Communication
         {
             try
             {
-                if (ProcessMessages == true)
+                if (ProcessMessages)
                 {
                     // Ignores traffic on any other channel the shared listener may deliver.
                     if (e.DataGram.Channel == MsgReceiveChannelName)
@@ -71,7 +71,7 @@ namespace ViewerUI.Services.Communication
                 // arriving in between is still forwarded.
                 Listener.DestroyHandle();
                 ProcessMessages = false;
-                Logger.Info("Rendering engine listener destroyed. No more messages will be received frome Rendering engine");
+                Logger.Info("Rendering engine listener destroyed. No more messages will be received from Rendering engine");
             }
             catch (Exception Ex)
             {

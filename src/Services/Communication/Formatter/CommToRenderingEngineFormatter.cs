@@ -10,7 +10,7 @@ namespace ViewerUI.Services.Communication.Formatter
     /// The property names of these DTOs are the JSON keys the rendering process expects. Renaming a
     /// property changes the wire format.
     /// </summary>
-    internal class OnCommmandClick
+    internal class OnCommandClick
     {
         public MESSAGE_TYPE eMessageType { get; set; }
         public ViewModels.Commands.COMMAND eCommand { get; set; }
@@ -81,14 +81,14 @@ namespace ViewerUI.Services.Communication.Formatter
             string MessageString = string.Empty;
             try
             {
-                var ofCommmandClick = new OnCommmandClick()
+                var ofCommandClick = new OnCommandClick()
                 {
                     eMessageType = MESSAGE_TYPE.UI_Interaction,
                     eCommand = eCommand
                 };
                 // Enums serialise as their integer values because no StringEnumConverter is used.
                 // Both sides must keep the same numbering.
-                MessageString = JsonConvert.SerializeObject(ofCommmandClick);
+                MessageString = JsonConvert.SerializeObject(ofCommandClick);
             }
             catch (Exception Ex)
             {
