@@ -348,7 +348,7 @@ namespace ViewerUI.ViewModels
                 UnloadRenderingEngineFromStreamerView?.Invoke();
                 // This is not awaited. The processor is asked to raise UnsubscribeAllEvents, which
                 // reaches RenderingEngineMsgsProcessor_UnsubscribeAllEvents above.
-                UnsubscribeAllIrrelaventEvents();
+                UnsubscribeAllIrrelevantEvents();
             }
             catch (Exception e)
             {
@@ -1857,7 +1857,7 @@ namespace ViewerUI.ViewModels
         /// The processor raises its own UnsubscribeAllEvents first, and then this view model's
         /// event is raised for other listeners.
         /// </summary>
-        private async Task UnsubscribeAllIrrelaventEvents()
+        private async Task UnsubscribeAllIrrelevantEvents()
         {
             try
             {

@@ -167,20 +167,20 @@ namespace ViewerUI.ViewModels.Commands
 
                 if (JsonObject!.ContainsKey("representation"))
                 {
-                    var RespresentationObject = JsonObject.GetValue("representation")!.ToObject<Newtonsoft.Json.Linq.JObject>();
+                    var RepresentationObject = JsonObject.GetValue("representation")!.ToObject<Newtonsoft.Json.Linq.JObject>();
 
-                    if (RespresentationObject!.ContainsKey("user_name"))
-                        EncryptedUserName = RespresentationObject.GetValue("user_name")!.ToObject<string>()!;
+                    if (RepresentationObject!.ContainsKey("user_name"))
+                        EncryptedUserName = RepresentationObject.GetValue("user_name")!.ToObject<string>()!;
                     else
                         Logger.Error("user_name key not available in representation of EncryptCredentialsAPIResponse");
 
-                    if (RespresentationObject!.ContainsKey("password"))
-                        EncryptedPassword = RespresentationObject.GetValue("password")!.ToObject<string>()!;
+                    if (RepresentationObject!.ContainsKey("password"))
+                        EncryptedPassword = RepresentationObject.GetValue("password")!.ToObject<string>()!;
                     else
                         Logger.Error("password key not available in representation of EncryptCredentialsAPIResponse");
 
-                    if (RespresentationObject!.ContainsKey("public_key"))
-                        ViewerPublicKey = RespresentationObject.GetValue("public_key")!.ToObject<string>()!;
+                    if (RepresentationObject!.ContainsKey("public_key"))
+                        ViewerPublicKey = RepresentationObject.GetValue("public_key")!.ToObject<string>()!;
                     else
                         Logger.Error("public_key not available in representation of EncryptCredentialsAPIResponse");
                 }

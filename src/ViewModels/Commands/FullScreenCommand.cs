@@ -74,10 +74,10 @@ namespace ViewerUI.ViewModels.Commands
         /// </summary>
         private double GetScalingFactorOfPrimaryScreen()
         {
-            return (double)Screen.PrimaryScreen.Bounds.Width / SystemParameters.PrimaryScreenWidth;
+            return Screen.PrimaryScreen.Bounds.Width / SystemParameters.PrimaryScreenWidth;
         }
 
-        private void ProcessFullScreenCommand(FullScreenCommands FullSreenCommand)
+        private void ProcessFullScreenCommand(FullScreenCommands Command)
         {
             Window MainWindow = Application.Current.MainWindow;
             // The monitor is found from the window handle. The window therefore needs a realised
@@ -85,7 +85,7 @@ namespace ViewerUI.ViewModels.Commands
             Screen ActiveScreen = Screen.FromHandle(new WindowInteropHelper(MainWindow).Handle);
             double ScalingFactorOfPrimaryScreen = GetScalingFactorOfPrimaryScreen();
 
-            switch (FullSreenCommand)
+            switch (Command)
             {
                 case FullScreenCommands.EnsureFullScreenDueToDisplaySettingsChanged:
                     EnsureFullScreen(MainWindow, ActiveScreen, ScalingFactorOfPrimaryScreen);
@@ -97,7 +97,7 @@ namespace ViewerUI.ViewModels.Commands
                     ExitFullScreenMode(MainWindow, ActiveScreen, ScalingFactorOfPrimaryScreen);
                     break;
                 default:
-                    Logger.Error($"Unhandled fullscreen mode command: {FullSreenCommand}");
+                    Logger.Error($"Unhandled fullscreen mode command: {Command}");
                     break;
 
             }

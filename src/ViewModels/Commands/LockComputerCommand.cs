@@ -114,7 +114,7 @@ namespace ViewerUI.ViewModels.Commands
                 {
                     // Without control, nothing is sent and the user is offered the
                     // control-restriction dialog.
-                    if (ViewerPermissions.CheckIfControlAvailable() == true)
+                    if (ViewerPermissions.CheckIfControlAvailable())
                     {
                         string PacketToBeSent = CommToRenderingEngineFormatter.FormOnCommandClickProtocol(COMMAND.LOCK_COMPUTER);
 

@@ -124,7 +124,7 @@ namespace ViewerUI.ViewModels.Commands
 
                 if (isFeatureAvailable)
                 {
-                    if (ViewerPermissions.CheckIfControlAvailable() == true)
+                    if (ViewerPermissions.CheckIfControlAvailable())
                         {
                             // A confirmation dialog of another type, such as the safe-mode one, is
                             // not reused. Only a RebootRemoteComputer dialog is brought forward,

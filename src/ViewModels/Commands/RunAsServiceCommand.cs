@@ -119,7 +119,7 @@ namespace ViewerUI.ViewModels.Commands
 
                     // Only with control is the RUN_AS_SERVICE packet sent. Without control, the
                     // restriction dialog is offered and nothing is sent.
-                    if (ViewerPermissions.CheckIfControlAvailable() == true)
+                    if (ViewerPermissions.CheckIfControlAvailable())
                     {
                         string PacketToBeSent = CommToRenderingEngineFormatter.FormOnCommandClickProtocol(COMMAND.RUN_AS_SERVICE);
 

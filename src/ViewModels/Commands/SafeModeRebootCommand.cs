@@ -123,7 +123,7 @@ namespace ViewerUI.ViewModels.Commands
 
                 if (isFeatureAvailable)
                 {
-                        if (ViewerPermissions.CheckIfControlAvailable() == true)
+                        if (ViewerPermissions.CheckIfControlAvailable())
                         {
                             // Only an existing SafeModeRebootRemoteComputer dialog is reused. A
                             // normal-reboot confirmation that is already open does not block a new

@@ -141,20 +141,14 @@ namespace ViewerUI.ViewModels.Commands
                     // every value is multiplied by 1.5.
                     double ScaleofCapturedMonitor = ((ScaleOfPrimary / screen.Bounds.Width) * physicalSettingsofMonitor.dmPelsWidth);
 
-                    double d1 = p.X * (ScaleofCapturedMonitor / ScaleOfPrimary);
-                    double d2 = p.Y * (ScaleofCapturedMonitor / ScaleOfPrimary);
-
                     // Casting truncates toward zero, so a fractional result loses up to one pixel
                     // at each edge.
-                    int x = (int)d1;
-                    int y = (int)d2;
-
-                    double d3 = width * (ScaleofCapturedMonitor / ScaleOfPrimary);
-                    double d4 = height * (ScaleofCapturedMonitor / ScaleOfPrimary);
+                    int x = (int)(p.X * (ScaleofCapturedMonitor / ScaleOfPrimary));
+                    int y = (int)(p.Y * (ScaleofCapturedMonitor / ScaleOfPrimary));
 
                     p = new System.Drawing.Point(x, y);
-                    width = (int)d3;
-                    height = (int)d4;
+                    width = (int)(width * (ScaleofCapturedMonitor / ScaleOfPrimary));
+                    height = (int)(height * (ScaleofCapturedMonitor / ScaleOfPrimary));
                 }// Mismatch Check Ends
                 
                 // A zero or negative width or height throws here, and the catch then returns a
