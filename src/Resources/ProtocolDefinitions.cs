@@ -2,7 +2,7 @@ namespace ViewerUI.Resources
 {
     /// <summary>
     /// Command strings exchanged over the protocol; the values must match the other end byte for
-    /// byte, so names whose spelling looks odd must not be changed here.
+    /// byte, so values whose spelling looks odd must not be changed here.
     /// </summary>
     public static class ProtocolDefinitions
     {
@@ -54,7 +54,7 @@ namespace ViewerUI.Resources
         public static readonly string QO_DeviceManager = "QO_DEVICE_MANAGER";
         public static readonly string QO_GroupPolicyEditor = "QO_GROUP_POLICY";
         public static readonly string QO_LocalSecurityPolicy = "QO_LOCAL_SEC_POLICY";
-        public static readonly string QO_ComputerManagerment = "QO_COMP_MANAGEMENT";
+        public static readonly string QO_ComputerManagement = "QO_COMP_MANAGEMENT";
         public static readonly string QO_CommandPrompt = "QO_CMD_WINDOW";
         public static readonly string QO_NSLookup = "QO_NS_LOOKUP";
         public static readonly string QO_NetworkConnections = "QO_NTW_CONNECTIONS";
@@ -89,7 +89,7 @@ namespace ViewerUI.Resources
         public static readonly string QO_DisplayPreference = "QO_DISPLAY_PREF";
         public static readonly string QO_EnergySaver = "QO_ENERGY_PREF";
         public static readonly string QO_SecurityPrivacy = "QO_SECURITY_PREF";
-        public static readonly string QO_SharingPrefernce = "QO_SHARING_PREF";
+        public static readonly string QO_SharingPreference = "QO_SHARING_PREF";
         public static readonly string AT_CleanupDisk = "AT_DELETE_TEMP";
         public static readonly string AT_ConfigureCleanup = "AT_DELTEMP_CONFIG";
         public static readonly string AT_TaskScheduler = "AT_SCHEDULT_TASK";

@@ -56,8 +56,8 @@ namespace ViewerUI.ViewModels.Commands
                     case QuickLaunchCommands.CommandPrompt:
                         return ProtocolDefinitions.QO_CommandPrompt;
 
-                    case QuickLaunchCommands.ComputerManagerment:
-                        return ProtocolDefinitions.QO_ComputerManagerment;
+                    case QuickLaunchCommands.ComputerManagement:
+                        return ProtocolDefinitions.QO_ComputerManagement;
 
                     case QuickLaunchCommands.ControlPanel:
                         return ProtocolDefinitions.QO_ControlPanel;
@@ -161,8 +161,8 @@ namespace ViewerUI.ViewModels.Commands
                     case QuickLaunchCommands.SecurityPrivacy:
                         return ProtocolDefinitions.QO_SecurityPrivacy;
 
-                    case QuickLaunchCommands.SharingPrefernce:
-                        return ProtocolDefinitions.QO_SharingPrefernce;
+                    case QuickLaunchCommands.SharingPreference:
+                        return ProtocolDefinitions.QO_SharingPreference;
 
                     case QuickLaunchCommands.ConsoleLog:
                         return ProtocolDefinitions.QO_ConsoleLog;

@@ -8,7 +8,7 @@ namespace ViewerUI.ViewModels.Commands
     {
         AddRemovePrograms = 0,
         CommandPrompt = 1,
-        ComputerManagerment = 2,
+        ComputerManagement = 2,
         ControlPanel = 3,
         DeviceManager = 4,
         DisplaySettings = 5,
@@ -43,7 +43,7 @@ namespace ViewerUI.ViewModels.Commands
         DisplayPreference = 34,
         EnergySaver = 35,
         SecurityPrivacy = 36,
-        SharingPrefernce = 37,
+        SharingPreference = 37,
         ConsoleLog = 38,
         SystemTerminal = 39,
     }
