@@ -31,7 +31,7 @@ namespace ViewerUI.Dialogs
                 InitializeComponent();
                 this.DialogTitle = DialogTitle;
                 DialogWithNoButtonContent = new DialogWithNoButtonContent(Message);
-                Loaded += DialogwithNoButton_Loaded;
+                Loaded += DialogWithNoButton_Loaded;
             }
             catch (Exception ex)
             {
@@ -43,7 +43,7 @@ namespace ViewerUI.Dialogs
         /// The content and title are applied here, after layout. The caption height also needs the
         /// measured title-bar height.
         /// </summary>
-        private void DialogwithNoButton_Loaded(object sender, RoutedEventArgs e)
+        private void DialogWithNoButton_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {

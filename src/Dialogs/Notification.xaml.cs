@@ -22,7 +22,7 @@ namespace ViewerUI.Dialogs
         /// <summary>
         /// Initialize an instance of notification window
         /// </summary>
-        public Notification(DrawingImage NotificationSeveirityIcon, string NotificationMessage, string HyperlinkMessage, ICommand HyperlinkCommand)
+        public Notification(DrawingImage NotificationSeverityIcon, string NotificationMessage, string HyperlinkMessage, ICommand HyperlinkCommand)
         {
             try
             {
@@ -31,7 +31,7 @@ namespace ViewerUI.Dialogs
                 // The 20-second auto-close starts at construction, not when the window is shown.
                 InitiateDestroyWindowTimer();
 
-                NotificationIcon.Source = NotificationSeveirityIcon;
+                NotificationIcon.Source = NotificationSeverityIcon;
                 this.NotificationMessage.Text = NotificationMessage;
                 NotificationHyperlinkMessage.Text = HyperlinkMessage;
                 NotificationHyperlink.Command = HyperlinkCommand;

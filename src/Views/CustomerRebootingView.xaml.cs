@@ -252,7 +252,7 @@ namespace ViewerUI.Views {
                 DispatcherTimer.Tick -= DispatcherTimer_Tick;
                 DispatcherTimer.Stop();
                 TimerGrid.Visibility = Visibility.Hidden;
-                LongerThanExpecedTextBlock.Visibility = Visibility.Visible;
+                LongerThanExpectedTextBlock.Visibility = Visibility.Visible;
             }
             catch (Exception ex) {
                 CrashHandler.Instance.HandleCrash(CrashHandlingArgument.RelaunchNewUI, ex);

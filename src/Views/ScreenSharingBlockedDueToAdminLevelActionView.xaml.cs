@@ -121,7 +121,7 @@ namespace ViewerUI.Views
                 this.DispatcherTimer.Tick -= this.DispatcherTimer_Tick;
                 this.DispatcherTimer.Stop();
                 this.TimerGrid.Visibility = Visibility.Collapsed;
-                this.LongerThanExpecedTextBlock.Visibility = Visibility.Visible;
+                this.LongerThanExpectedTextBlock.Visibility = Visibility.Visible;
             }
             catch (Exception ex)
             {
@@ -137,11 +137,11 @@ namespace ViewerUI.Views
                 // of opening a second one; confirmations of other types are ignored.
                 if (Application.Current.Windows.OfType<AreYouSure>().Any())
                 {
-                    foreach (var ayw in Application.Current.Windows.OfType<AreYouSure>())
+                    foreach (var AreYouSureWindow in Application.Current.Windows.OfType<AreYouSure>())
                     {
-                        if (ayw.AreYouSureDialogType == AreYouSureDialogType.EndSession)
+                        if (AreYouSureWindow.AreYouSureDialogType == AreYouSureDialogType.EndSession)
                         {
-                            ayw.Activate();
+                            AreYouSureWindow.Activate();
                             return;
                         }
                     }

@@ -112,7 +112,7 @@ namespace ViewerUI.Views
                 Toolbar.MouseMove += Toolbar_MouseMove;
                 FullScreenMenuItem.Click += FullScreenMenuItem_Click;
                 ExitFullScreenMenuItem.Click += ExitFullScreenMenuItem_Click;
-                ToolsSearchBox.SearchTextUpdated += SearchBox_FeildUpdated;
+                ToolsSearchBox.SearchTextUpdated += SearchBox_FieldUpdated;
                 ToolsSearchBox.GotKeyboardFocus += ToolsSearchBox_GotFocus;
                 ToolsSearchBox.LostKeyboardFocus += ToolsSearchBox_LostKeyboardFocus;
                 #endregion
@@ -688,7 +688,7 @@ namespace ViewerUI.Views
                 CrashHandler.Instance.HandleCrash(CrashHandlingArgument.RelaunchNewUI, exception);
             }
         }
-        private void SearchBox_FeildUpdated()
+        private void SearchBox_FieldUpdated()
         {
             try
             {

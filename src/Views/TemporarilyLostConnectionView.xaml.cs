@@ -129,7 +129,7 @@ namespace ViewerUI.Views
                 Timer.Visibility = Visibility.Hidden;
                 WaitBox.Visibility = Visibility.Hidden;
 
-                LongerThanExpecedTextBlock.Visibility = Visibility.Visible;
+                LongerThanExpectedTextBlock.Visibility = Visibility.Visible;
                 EndSessionButton.Visibility = Visibility.Visible;
             }
             catch (Exception ex)

@@ -192,7 +192,7 @@ namespace ViewerUI.Dialogs.UserControls
                     }
                     // Closing also unsubscribes the command events and this result handler, so
                     // later results do not reach this instance.
-                    CloseDailog();
+                    RaiseCloseDialog();
                 }
                 else
                 {
@@ -231,7 +231,7 @@ namespace ViewerUI.Dialogs.UserControls
                         PasswordBox.ClearText();
                         UserNameBox.SetText(CredentialDetails["username_plain_text"].ToObject<string>());
                         // The real password is never put in the box; a fixed mask is shown so the
-                        // empty-field check in ApplyCrendentials_Click passes. The stored, already
+                        // empty-field check in ApplyCredentials_Click passes. The stored, already
                         // encrypted values go to the agent directly below.
                         PasswordBox.SetText("**********");
                         ChooseCredentialsPopup.IsOpen = false;
@@ -323,7 +323,7 @@ namespace ViewerUI.Dialogs.UserControls
         {
             try
             {
-                CloseDailog();
+                RaiseCloseDialog();
             }
             catch (Exception ex)
             {
@@ -421,7 +421,7 @@ namespace ViewerUI.Dialogs.UserControls
             }
         }
 
-        private void ApplyCrendentials_Click(object sender, RoutedEventArgs e)
+        private void ApplyCredentials_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -476,7 +476,7 @@ namespace ViewerUI.Dialogs.UserControls
         /// Detaches from the three commands and the result event before raising CloseDialog, so
         /// they no longer call back into this closed control.
         /// </summary>
-        private void CloseDailog()
+        private void RaiseCloseDialog()
         {
             try
             {
@@ -619,9 +619,9 @@ namespace ViewerUI.Dialogs.UserControls
                 {
                     return;
                 }
-                JArray CredentailsArray = Representation["credentials"].ToObject<JArray>();
+                JArray CredentialsArray = Representation["credentials"].ToObject<JArray>();
                 // An empty array leaves the "No saved credentials" item visible.
-                if (CredentailsArray.Count == 0)
+                if (CredentialsArray.Count == 0)
                 {
                     return;
                 }
@@ -629,7 +629,7 @@ namespace ViewerUI.Dialogs.UserControls
                 // search handler when the menu has nothing else in it.
                 NoSavedCredentialsMenuItem.Visibility = Visibility.Collapsed;
                 // Entries that are not JSON objects are silently ignored.
-                foreach (JObject Credential in CredentailsArray.OfType<JObject>())
+                foreach (JObject Credential in CredentialsArray.OfType<JObject>())
                 {
                     ParseIndividualCredential(Credential);
                 }

@@ -203,7 +203,7 @@ namespace ViewerUI.Dialogs.UserControls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void FeebackRating_Click(object sender, RoutedEventArgs e)
+        private void FeedbackRating_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -212,47 +212,47 @@ namespace ViewerUI.Dialogs.UserControls
                 if (sender is FeedbackTerribleRatingButton)
                 {
                     FeedbackRating = 1;
-                    FeebackTerribleRating.IsActive = true;
-                    FeebackPoorRating.IsActive = false;
-                    FeebackOkayRating.IsActive = false;
-                    FeebackGoodRating.IsActive = false;
-                    FeebackGreatRating.IsActive = false;
+                    FeedbackTerribleRating.IsActive = true;
+                    FeedbackPoorRating.IsActive = false;
+                    FeedbackOkayRating.IsActive = false;
+                    FeedbackGoodRating.IsActive = false;
+                    FeedbackGreatRating.IsActive = false;
                 }
                 else if (sender is FeedbackPoorRatingButton)
                 {
                     FeedbackRating = 2;
-                    FeebackTerribleRating.IsActive = false;
-                    FeebackPoorRating.IsActive = true;
-                    FeebackOkayRating.IsActive = false;
-                    FeebackGoodRating.IsActive = false;
-                    FeebackGreatRating.IsActive = false;
+                    FeedbackTerribleRating.IsActive = false;
+                    FeedbackPoorRating.IsActive = true;
+                    FeedbackOkayRating.IsActive = false;
+                    FeedbackGoodRating.IsActive = false;
+                    FeedbackGreatRating.IsActive = false;
                 }
                 else if (sender is FeedbackOkayRatingButton)
                 {
                     FeedbackRating = 3;
-                    FeebackTerribleRating.IsActive = false;
-                    FeebackPoorRating.IsActive = false;
-                    FeebackOkayRating.IsActive = true;
-                    FeebackGoodRating.IsActive = false;
-                    FeebackGreatRating.IsActive = false;
+                    FeedbackTerribleRating.IsActive = false;
+                    FeedbackPoorRating.IsActive = false;
+                    FeedbackOkayRating.IsActive = true;
+                    FeedbackGoodRating.IsActive = false;
+                    FeedbackGreatRating.IsActive = false;
                 }
                 else if (sender is FeedbackGoodRatingButton)
                 {
                     FeedbackRating = 4;
-                    FeebackTerribleRating.IsActive = false;
-                    FeebackPoorRating.IsActive = false;
-                    FeebackOkayRating.IsActive = false;
-                    FeebackGoodRating.IsActive = true;
-                    FeebackGreatRating.IsActive = false;
+                    FeedbackTerribleRating.IsActive = false;
+                    FeedbackPoorRating.IsActive = false;
+                    FeedbackOkayRating.IsActive = false;
+                    FeedbackGoodRating.IsActive = true;
+                    FeedbackGreatRating.IsActive = false;
                 }
                 else if (sender is FeedbackGreatRatingButton)
                 {
                     FeedbackRating = 5;
-                    FeebackTerribleRating.IsActive = false;
-                    FeebackPoorRating.IsActive = false;
-                    FeebackOkayRating.IsActive = false;
-                    FeebackGoodRating.IsActive = false;
-                    FeebackGreatRating.IsActive = true;
+                    FeedbackTerribleRating.IsActive = false;
+                    FeedbackPoorRating.IsActive = false;
+                    FeedbackOkayRating.IsActive = false;
+                    FeedbackGoodRating.IsActive = false;
+                    FeedbackGreatRating.IsActive = true;
                 }
 
                 // Every click reveals the explanation, comment box and submit button; re-clicking
