@@ -297,7 +297,7 @@ namespace ViewerUI.ViewModels.Commands
                 }
                 else
                 {
-                    NotificationService.ShowNewNotification(NotificationSeverity.Success, WindowsAccess.Application.Current.Resources["SuccessfullySavedCredentiaslsToCredentialManager"].ToString()!, string.Empty);
+                    NotificationService.ShowNewNotification(NotificationSeverity.Success, WindowsAccess.Application.Current.Resources["SuccessfullySavedCredentialsToCredentialManager"].ToString()!, string.Empty);
                 }
             }//try
             catch (Exception ex)
