@@ -45,7 +45,7 @@ namespace ViewerUI.Dialogs
         {
             try
             {
-                DialogSkeleton.CloseDialog.Click -= CloseDialog_Click; ;
+                DialogSkeleton.CloseDialog.Click -= CloseDialog_Click;
                 EnterAdminCredentialsContent.CloseDialog -= EnterAdminCredentialsContent_CloseDialog;
                 Close();
             }
@@ -84,7 +84,7 @@ namespace ViewerUI.Dialogs
             try
             {
                 Logger.Info("Enter Admin Credentials cancelled");
-                DialogSkeleton.CloseDialog.Click -= CloseDialog_Click; ;
+                DialogSkeleton.CloseDialog.Click -= CloseDialog_Click;
                 EnterAdminCredentialsContent.CloseDialog -= EnterAdminCredentialsContent_CloseDialog;
                 CloseDialog?.Invoke();
                 Close();

@@ -166,7 +166,7 @@ namespace ViewerUI.Dialogs.UserControls
                 DispatcherTimer.Tick -= DispatcherTimer_Tick;
                 DispatcherTimer.Stop();
                 (KeepSessionIdleSessionTimeout as KeepSessionIdleSessionTimeoutCommand).CloseIdleSessionTimeoutDialog -= IdleSessionTimeoutConfirmation_CloseIdleSessionTimeoutDialog;
-                CloseDialog?.Invoke(); ;
+                CloseDialog?.Invoke();
             }
             catch (Exception ex)
             {

@@ -996,7 +996,7 @@ namespace ViewerUI.Services.Communication.Processor
                 UpdateIsHideRemoteCursorActive?.Invoke(this, ParsedData["IsHideRemoteCursorActive"].ToObject<bool>());
                 UpdateIsControlAvailable?.Invoke(this, ParsedData["IsTechieHavingControl"].ToObject<bool>());
                 UpdateIsBlackenScreenActive?.Invoke(this, ParsedData["IsBlackenScreenActive"].ToObject<bool>());
-                UpdateIsDisableRemoteInputActive?.Invoke(this, ParsedData["IsDisableRemoteInputActive"].ToObject<bool>()); ;
+                UpdateIsDisableRemoteInputActive?.Invoke(this, ParsedData["IsDisableRemoteInputActive"].ToObject<bool>());
                 // The raw "UnCheckImageQualityAuto" value is passed to the allow-auto-change event
                 // unchanged.
                 UpdateAllowImageQualityAutoChange?.Invoke(this, ParsedData["UnCheckImageQualityAuto"].ToObject<bool>());
