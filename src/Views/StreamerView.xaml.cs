@@ -394,9 +394,9 @@ namespace ViewerUI.Views
                 var CurrentMonitor = StreamerViewModel.MonitorDetails.CurrentMonitor;
                 if (ScreenResolutionMenu != null)
                 {
-                    var MenuMonitor = ScreenResolutionMenu.Name.ToString().Split('_')[1];
-                    var Width = ScreenResolutionMenu.Name.ToString().Split('_')[2].Split('x')[0];
-                    var Height = ScreenResolutionMenu.Name.ToString().Split('x')[1];
+                    var MenuMonitor = ScreenResolutionMenu.Name.Split('_')[1];
+                    var Width = ScreenResolutionMenu.Name.Split('_')[2].Split('x')[0];
+                    var Height = ScreenResolutionMenu.Name.Split('x')[1];
                     // A mismatch is only logged. The request is still sent.
                     if (int.Parse(MenuMonitor) != CurrentMonitor)
                     {
@@ -477,7 +477,7 @@ namespace ViewerUI.Views
                     int Monitor;
                     // Names such as "Monitor2" yield 2. Items whose name does not parse keep their
                     // checked state.
-                    if (int.TryParse(Menu.Name.ToString().Replace("Monitor", ""), out Monitor))
+                    if (int.TryParse(Menu.Name.Replace("Monitor", ""), out Monitor))
                     {
                         Menu.IsChecked = Monitor == CurrentMonitor;
                     }
@@ -545,7 +545,7 @@ namespace ViewerUI.Views
                 if (ChooseMonitorMenu != null)
                 {
                     int Monitor;
-                    if (int.TryParse(ChooseMonitorMenu.Name.ToString().Replace("Monitor", ""), out Monitor))
+                    if (int.TryParse(ChooseMonitorMenu.Name.Replace("Monitor", ""), out Monitor))
                     {
                         StreamerViewModel.MenuItemsCommandsHelper.ChooseMonitor.Execute(Monitor);
                     }

@@ -222,7 +222,7 @@ namespace ViewerUI.Dialogs.UserControls
                     // first underscore is the dictionary key. An ID that itself contains an
                     // underscore would be cut short here and the lookup would log an error instead
                     // of selecting the entry.
-                    string ItemTag = Item.Name.ToString().Split('_')[1];
+                    string ItemTag = Item.Name.Split('_')[1];
                     if (CredentialsInCredentialManager.TryGetValue(ItemTag, out JObject CredentialDetails))
                     {
                         UserNamePlaceholder.Text = string.Empty;
