@@ -67,15 +67,13 @@ namespace ViewerUI.Models.Communication
         {
             try
             {
-                var msg = this.message;
-                var msgLength = msg.Length;
                 // Length plus one covers the terminating null byte of the ANSI copy, for example
                 // "abc" gives 4 bytes.
-                dataStruct.cbData = msgLength + 1;
+                dataStruct.cbData = message.Length + 1;
                 dataStruct.dwData = IntPtr.Zero;
                 // The text is encoded as ANSI here, while incoming messages are decoded as UTF-16,
                 // so the two directions do not use the same encoding.
-                dataStruct.lpData = Marshal.StringToCoTaskMemAnsi(msg);
+                dataStruct.lpData = Marshal.StringToCoTaskMemAnsi(message);
                 // The caller owns this block. Dispose frees only lpData, not the structure block
                 // itself.
                 IntPtr copyDataBuff = Marshal.AllocCoTaskMem(Marshal.SizeOf(dataStruct));

@@ -33,7 +33,7 @@ namespace ViewerUI.Models.FeatureDetails
                 // processor and licence manager keep this object alive.
                 this.RenderingEngineMsgsProcessor.UnsubscribeAllEvents += RenderingEngineMsgsProcessor_UnsubscribeAllEvents;
                 this.LicenseManager.UpdateCanIShowSendCtrlAltDelete += LicenseManager_UpdateCanIShowSendCtrlAltDelete;
-                Logger.Info("Send Crlt+Alt+Del details initialized successfully");
+                Logger.Info("Send Ctrl+Alt+Del details initialized successfully");
             }
             catch (Exception Ex)
             {
